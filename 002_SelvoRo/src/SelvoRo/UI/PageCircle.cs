@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace SelvoRo.UI
+{
+    /// <summary>
+    /// Marker type for pagination dot prefabs.
+    /// </summary>
+    public class PageCircle : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using ModestTree;
+using SelvoRo.Bundles;
+using SelvoRo.Common;
+using SelvoRo.Localization;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace SelvoRo.VR
+{
+  /// <summary>
+  /// Texture resolution choice; default(TextureQuality) is Texture2K.
+  /// </summary>
+  public enum TextureQuality
+  {
+    Texture2K,
+    Texture8K
+  }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+    public abstract class SettingItem : MonoBehaviour
+    {
+        public abstract void Setup(SettingAttributes attributes);
+    }
