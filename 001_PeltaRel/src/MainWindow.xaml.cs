@@ -311,7 +311,6 @@ function addSymbolToActiveInput( s )
         }
         private void MainWindow_Activated(object sender, EventArgs e)
         {
-            Application.Current.Shutdown();
             Console.Out.WriteLine( "FOCUSSED" );
         }
 
@@ -346,9 +345,9 @@ function addSymbolToActiveInput( s )
         }
         private void webView_NavigationCompleted( object sender, CoreWebView2NavigationCompletedEventArgs e )
         {
-            // The exit button appears only when the page address matches targetUrl string for
-            // string, so a URL that the browser normalises differently never shows it.
-            exitButton.Visibility = internalWebView.CoreWebView2.Source == targetUrl ? Visibility.Visible : Visibility.Collapsed;
+            // The exit button appears only when the page address is targetUrl, compared as addresses,
+            // so the browser's normalised form (https://host reported as https://host/) still matches.
+            exitButton.Visibility = new Uri( internalWebView.CoreWebView2.Source ) == new Uri( targetUrl ) ? Visibility.Visible : Visibility.Collapsed;
             // Closes the keyboard after each navigation, because a blur message may never arrive
             // when the page is replaced.
             currentKeyboard.Visibility = Visibility.Collapsed;
