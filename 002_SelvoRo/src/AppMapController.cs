@@ -1,5 +1,4 @@
 using SelvoRo.LocationTest;
-using SelvoRo.Settings;
 using UnityEngine;
 using SelvoRo.Location;
 using SelvoRo.Maps;

@@ -1,7 +1,4 @@
 using System.Linq;
-using Common;
-using SelvoRo.DataSerialization.JObjectConvertingSystem.Attributes;
-using SelvoRo.DataSerialization.JObjectConvertingSystem.EntitySerializer;
 using SelvoRo.Exhibits;
 using SelvoRo.Localization;
 using TMPro;

@@ -1,7 +1,5 @@
-using SelvoRo.Curtains;
 using SelvoRo.Location;
 using SelvoRo.Maps;
-using SelvoRo.PopupText;
 using TMPro;
 using UnityEngine;
 using Zenject;

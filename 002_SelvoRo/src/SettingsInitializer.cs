@@ -10,7 +10,6 @@ using SelvoRo.VR;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Zenject;
-using Screens = SelvoRo.UI.Screens;
 
 /// <summary>
 /// Registers the kiosk's settings, wires the cache maintenance actions to the services that
@@ -26,46 +25,46 @@ public class SettingsInitializer : MonoBehaviour
 	void Awake()
 	{
 		Settings.RegisterSetting(new IntSettingAttributes("swipeVelocityThreshold",
-			verboseName: "Чувствительность свайпа", category: "Фотогалерея",
-			description: "Насколько нужно сместить изображение, чтобы инициировать смену страницы", defaultValue: 7));
+			verboseName: "Чувствительность свайпа", group: "Фотогалерея",
+			hint: "Насколько нужно сместить изображение, чтобы инициировать смену страницы", defaultValue: 7));
 		
 		Settings.RegisterSetting(new IntSettingAttributes("fastSwipeThreshold", 
-			verboseName: "Инерция", category: "Фотогалерея", 
-			description: "Скорость с которой будет пролистываться страница до остановки",defaultValue: 7));
+			verboseName: "Инерция", group: "Фотогалерея", 
+			hint: "Скорость с которой будет пролистываться страница до остановки",defaultValue: 7));
 		
 		Settings.RegisterSetting(new IntSettingAttributes("swipeDeltaThreshold", 
-			verboseName: "Минимальное смещение", category: "Фотогалерея", 
-			description: "На сколько нужно сместить изображение чтобы оно не вернулось в начальное положение",defaultValue: 1));
+			verboseName: "Минимальное смещение", group: "Фотогалерея", 
+			hint: "На сколько нужно сместить изображение чтобы оно не вернулось в начальное положение",defaultValue: 1));
 		
 		Settings.RegisterSetting(new BooleanSettingAttributes("show3DSlider",
-			verboseName: "Вкл. переход из 3D в карточку экспоната", category: "Интерфейс",
-			description: "Отображает верхний слайдер в 3D просмотре",defaultValue: true));
+			verboseName: "Вкл. переход из 3D в карточку экспоната", group: "Интерфейс",
+			hint: "Отображает верхний слайдер в 3D просмотре",defaultValue: true));
 		
 		Settings.RegisterSetting(new BooleanSettingAttributes("show3DCharacteristics",
-			verboseName: "Вкл. характеристики в 3D просмотре", category: "Интерфейс",
-			description: "Отображает левую панель характеристик в 3D просмотре",defaultValue: true));
+			verboseName: "Вкл. характеристики в 3D просмотре", group: "Интерфейс",
+			hint: "Отображает левую панель характеристик в 3D просмотре",defaultValue: true));
 		
 		Settings.RegisterSetting(new IntSettingAttributes("sceneResetterTimeout",
-			verboseName: "Таймаут сброса сцены", category: "Сцена",
-			description: "Время в секундах после которого приложение сбрасывается на стартовый экран. 0 - выкл.",defaultValue: 0));
+			verboseName: "Таймаут сброса сцены", group: "Сцена",
+			hint: "Время в секундах после которого приложение сбрасывается на стартовый экран. 0 - выкл.",defaultValue: 0));
         
 		Settings.RegisterSetting(new BooleanSettingAttributes("dlcToggle",
-			verboseName: "Отображать DLC", category: "Интерфейс", description: "",defaultValue: false));
+			verboseName: "Отображать DLC", group: "Интерфейс", hint: "",defaultValue: false));
        
         Settings.RegisterSetting(new ActionSettingAttributes("openCacheFolder",
-	        verboseName: "Показать в папке", category: "Кэш", description: "", action: OpenCacheFolder));
+	        verboseName: "Показать в папке", group: "Кэш", hint: "", action: OpenCacheFolder));
        
         Settings.RegisterSetting(new ActionSettingAttributes("updateAllCache",
-	        verboseName: "Обновить всё", category: "Кэш", description: "", task: UpdateAllCache));
+	        verboseName: "Обновить всё", group: "Кэш", hint: "", action: UpdateAllCache));
        
         Settings.RegisterSetting(new ActionSettingAttributes("updateDataCache",
-	        verboseName: "Обновить данные", category: "Кэш", description: "",task: UpdateDataCache));
+	        verboseName: "Обновить данные", group: "Кэш", hint: "",action: UpdateDataCache));
        
         Settings.RegisterSetting(new ActionSettingAttributes("updateTexturesCache",
-	        verboseName: "Обновить изображения/панорамы", category: "Кэш", description: "", task: UpdateTexturesCache));
+	        verboseName: "Обновить изображения/панорамы", group: "Кэш", hint: "", action: UpdateTexturesCache));
        
         Settings.RegisterSetting(new ActionSettingAttributes("updateBundlesCache",
-	        verboseName: "Обновить бандлы", category: "Кэш", description: "", task: UpdateBundlesCache));
+	        verboseName: "Обновить бандлы", group: "Кэш", hint: "", action: UpdateBundlesCache));
 
         // Registration must finish before this call, so anything waiting on initialization sees
         // every setting.

@@ -1,4 +1,3 @@
-using Features;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,5 @@
 using SelvoRo.Common;
 using SelvoRo.Exhibits;
-using SelvoRo.Resources;
-using SelvoRo.Userdata;
 using SelvoRo.UI;
 using SelvoRo.UI.Desktop;
 using SelvoRo.VR;

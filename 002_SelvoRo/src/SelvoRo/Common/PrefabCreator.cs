@@ -38,6 +38,14 @@ namespace SelvoRo.Common
         }
 
         /// <summary>
+        /// Instantiates a copy of the component's prefab; the extra args are injection arguments.
+        /// </summary>
+        public T Create<T>(T prefab, Transform parent = null, params object[] args) where T : Object
+        {
+            return diContainer.InstantiatePrefabForComponent<T>(prefab, parent, args);
+        }
+
+        /// <summary>
         /// Plain new GameObject, so nothing is injected.
         /// </summary>
         public GameObject CreateEmpty(string name)

@@ -515,6 +515,7 @@ namespace SelvoRo.Content
                         var response = await Post("/first_signin", tokenResponse);
 
                         token = JsonConvert.DeserializeObject<TokenInfo>(response).Token;
+                        PlayerPrefs.SetString(tokenKey, token);
                     }
 
                     client.DefaultRequestHeaders.Authorization = System.Net.Http.Headers.AuthenticationHeaderValue.Parse("Bearer " + token);

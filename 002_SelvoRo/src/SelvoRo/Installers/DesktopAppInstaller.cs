@@ -1,4 +1,3 @@
-using SelvoRo.Utils.MVP;
 using SelvoRo.Utils;
 using Zenject;
 

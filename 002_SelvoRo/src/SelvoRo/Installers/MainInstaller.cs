@@ -73,6 +73,7 @@ namespace SelvoRo.Installers
             Container.BindIFactory<Graph, UserMarker, PathView>().FromComponentInNewPrefab(pathViewPrefab);
             Container.BindIFactory<UserMarker>().FromComponentInNewPrefab(userMarkerPrefab);
             Container.BindIFactory<Fader>().FromComponentInNewPrefab(fader);
+            Container.BindWithInterfaces<Overlay.Starter>();
             Container.BindIFactory<PathEndMarker>().FromComponentInNewPrefab(pathEndMarker);
 
             // These are added as components on the context root rather than created from a prefab,

@@ -112,7 +112,7 @@ namespace SelvoRo.Maps
 			OnMapObjectSelected.Invoke(selectedObject);
 			CurrentMapObject = selectedObject;
 			OnPathClear.Invoke();
-			GetObject(mapInfo.Id, mapInfo.Type).Select(mapInfo.Id, mapInfo.Type, selected: true);
+			GetObject(mapInfo.Id, mapInfo.Type).Select(mapInfo.Id, mapInfo.Type, active: true);
 		}
 
 		public void ShowMap(LocationRegion region)

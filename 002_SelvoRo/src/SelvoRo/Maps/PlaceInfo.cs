@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityMapboxNavSDK;
 
 namespace SelvoRo.Maps
 {

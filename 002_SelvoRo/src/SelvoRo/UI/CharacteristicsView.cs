@@ -1,7 +1,6 @@
 using DG.Tweening;
 using SelvoRo.Train;
 using SelvoRo.UI.Desktop;
-using SelvoRo.UI.Touch;
 using TMPro;
 using UnityEngine;
 using Zenject;

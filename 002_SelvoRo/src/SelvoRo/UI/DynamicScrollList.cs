@@ -2,7 +2,6 @@ using SelvoRo.Common;
 using System;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Zenject;
 

@@ -1,8 +1,6 @@
-using MapboxNav.Geocoding;
 using SelvoRo.Maps;
 using SelvoRo.UI;
 using UnityEngine;
-using UnityMapboxNavSDK;
 using Zenject;
 
 namespace SelvoRo.UI

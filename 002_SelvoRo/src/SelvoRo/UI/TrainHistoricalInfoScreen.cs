@@ -1,4 +1,3 @@
-using Assets.UI.Scripts.UI;
 using DG.Tweening;
 using SelvoRo.Common;
 using SelvoRo.Exhibits;

@@ -8,7 +8,6 @@ using SelvoRo.Content;
 using SelvoRo.Desktop;
 using Zenject;
 using UnityEngine.Events;
-using UI.Desktop;
 using SelvoRo.VR;
 using SelvoRo.Maps;
 using SelvoRo.Excursions;

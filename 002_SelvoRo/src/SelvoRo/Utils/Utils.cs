@@ -430,7 +430,7 @@ namespace SelvoRo.Utils {
 		/// <param name="scrollRect">Scrollable component</param>
 		/// <param name="isSmoothly">Should item describe resize smoothly</param>
 		/// <param name="duration">Animation duration (if smoothly)</param>
-		public static void ScrollListToStart (ScrollRect scrollRect, bool isSmoothly = false, float duration = 1f) {
+		public static void ScrollListToStart (this ScrollRect scrollRect, bool isSmoothly = false, float duration = 1f) {
 			// Layout is forced first so normalized positions refer to the final content size.
 			UpdateContent( scrollRect.content );
 			if ( isSmoothly ) {

@@ -19,10 +19,7 @@ namespace SelvoRo.VR {
         public bool IsAlreadyShow { get; protected set; }
 
 
-        /// <summary>
-        /// The last argument is named vrMode here but standaloneMode in the overrides.
-        /// </summary>
-        public virtual void Init(Transform cameraTransform, Vector3 pointPosition, ExhibitPOIInfo poiInfo, Transform poiRoot, bool vrMode, string exhibitType) { }
+        public virtual void Init(Transform cameraTransform, Vector3 pointPosition, ExhibitPOIInfo poiInfo, Transform poiRoot, bool standaloneMode, string exhibitType) { }
         
         public virtual void ControlAnimation(bool isActive) { }
 

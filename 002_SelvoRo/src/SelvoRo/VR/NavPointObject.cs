@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.SceneManagement;
 
 namespace SelvoRo.VR {
     /// <summary>

@@ -1,5 +1,4 @@
 using SelvoRo.Localization;
-using Siccity.GLTFUtility;
 using UnityEngine;
 
 namespace SelvoRo.VR

@@ -3,7 +3,6 @@ using SelvoRo.Bundles;
 using SelvoRo.Common;
 using SelvoRo.Localization;
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace SelvoRo.VR
 {

@@ -5,6 +5,7 @@ using UnityEngine;
 using Zenject;
 using System.Threading.Tasks;
 using SelvoRo.Exhibits;
+using SelvoRo.Excursions;
 using UnityEngine.Events;
 
 namespace SelvoRo.VR
@@ -332,7 +333,7 @@ namespace SelvoRo.VR
                 // POI positions are turned by the negative north offset to match the rotated
                 // arrows.
                 var spawnPosition = Quaternion.Euler(0, -currentPanorama.DivergenceAngleWithGeoposition.GetValueOrDefault(), 0) * info.Position360;
-                poi.Init(vrCamera.transform, spawnPosition, info, vrCamera.PoiBase, standaloneMode: standaloneMode, exponatType: current_exhibit.Type);
+                poi.Init(vrCamera.transform, spawnPosition, info, vrCamera.PoiBase, standaloneMode: standaloneMode, exhibitType: current_exhibit.Type);
                 instantiatedObjectsList.Add(poi.gameObject);
             }
         }
