@@ -35,7 +35,12 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? Parse(File.ReadAllText(path), path) : Fail($"Unable to open archive file: {path}");
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest { bundle = LoadFromFile(path) };
-        public static AssetBundle LoadFromStream(Stream stream) => Parse(new StreamReader(stream).ReadToEnd(), "stream");
+        /// <summary>The stream holds the whole bundle: it is read from its start, wherever it was left.</summary>
+        public static AssetBundle LoadFromStream(Stream stream)
+        {
+            if (stream.CanSeek) stream.Seek(0, SeekOrigin.Begin);
+            return Parse(new StreamReader(stream).ReadToEnd(), "stream");
+        }
         public static AssetBundleCreateRequest LoadFromStreamAsync(Stream stream) => new AssetBundleCreateRequest { bundle = LoadFromStream(stream) };
 
         static AssetBundle Fail(string message) { Debug.LogError(message); return null; }

@@ -84,22 +84,21 @@ namespace UnityEngine
         public Component GetComponentInParent(Type type, bool includeInactive = false) => Above(type, includeInactive).FirstOrDefault();
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => Above(typeof(T), includeInactive).Cast<T>().ToArray();
 
+        /// <summary>The object itself is always searched; includeInactive decides which children are.</summary>
         IEnumerable<Component> Below(Type type, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchyOrAsset) yield break;
             foreach (var c in components) if (type.IsInstanceOfType(c)) yield return c;
             foreach (var ch in transform.children.ToArray())
-                foreach (var c in ch.gameObject.Below(type, includeInactive)) yield return c;
+                if (includeInactive || ch.gameObject.activeSelf)
+                    foreach (var c in ch.gameObject.Below(type, includeInactive)) yield return c;
         }
 
         IEnumerable<Component> Above(Type type, bool includeInactive)
         {
             for (var t = transform; t; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchyOrAsset)
+                if (includeInactive || t.gameObject.activeInHierarchy)
                     foreach (var c in t.gameObject.components) if (type.IsInstanceOfType(c)) yield return c;
         }
-
-        bool activeInHierarchyOrAsset => activeInHierarchy;
 
         public static GameObject Find(string name)
         {

@@ -12,6 +12,9 @@ namespace SelvoRo.UI.Desktop
 
 		public static IReadOnlyDictionary<string, string> Data => data ??= Parse(Environment.GetCommandLineArgs());
 
+		/// <summary>The host hands on the command line it was started with.</summary>
+		public static void Init(string[] args) => data = Parse(args);
+
 		private static Dictionary<string, string> Parse(string[] args)
 		{
 			var result = new Dictionary<string, string>();
