@@ -15,8 +15,10 @@ namespace SelvoRo.UI {
 			if ( Input.GetKeyDown( KeyCode.Escape ) ) {
 				var currentScreen = screensService.GetCurrentScreen();
 				
-				// On the root screens Escape quits the app instead of navigating back.
+				// On the root screens Escape quits the app instead of navigating back, once the screen
+				// agrees to close (the menu closes its info panel first).
 				if ( currentScreen is MainScreenDesktop || currentScreen is Src.UI.Screens.Desktop.OutOfMuseumScreen) {
+					if ( !currentScreen.Close() ) return;
 					var appQuitButton = currentScreen.gameObject.GetComponentInChildren<AppQuit>();
 					if ( appQuitButton != null ) {
 						appQuitButton.Quit();
