@@ -18,7 +18,7 @@ namespace SelvoRo.Tests
         internal const string DlcToggle = Rows + "/BooleanSettingItem[2]/input";
 
         /// <summary>A kiosk start (or restart) as a new process would make it: Settings' static registry starts empty.</summary>
-        internal static Kiosk Start(Kiosk earlier = null, string serverData = null, params string[] args)
+        internal static Kiosk Boot(Kiosk earlier = null, string serverData = null, params string[] args)
         {
             ((IList)typeof(Settings).GetField("items", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             var kiosk = new Kiosk(earlier, serverData, true, args);
@@ -39,11 +39,11 @@ namespace SelvoRo.Tests
         [Fact]
         public void ArchiveButtonStartsTheBrowserWithTheLanguagesAddressAndTheOverrideWins()
         {
-            using var kiosk = Start(args: new[] { "--overrideEnArchiveDocsUrl", "http://archive.example/en" });
+            using var kiosk = Boot(args: new[] { "--overrideEnArchiveDocsUrl", "http://archive.example/en" });
             var log = Path.Combine(kiosk.DataPath, "browser.log");
             var browser = Path.Combine(kiosk.DataPath, "browser.sh");
             File.WriteAllText(browser, $"#!/bin/sh\necho \"$@\" >> '{log}'\n");
-            File.SetUnixFileMode(browser, (UnixFileMode)0b111_101_101);
+            if (!System.OperatingSystem.IsWindows()) File.SetUnixFileMode(browser, (UnixFileMode)0b111_101_101);
             SetField(Object.FindObjectOfType<ExternalWebView>(true), "browserPath", browser);
 
             kiosk.Run($"click {Menu}/archiveButton");
@@ -59,7 +59,7 @@ namespace SelvoRo.Tests
         [Fact]
         public void InfoButtonOpensTheInfoPanelAndEscapeClosesItFirst()
         {
-            using var kiosk = Start();
+            using var kiosk = Boot();
             kiosk.Run($"click {Menu}/infoButton");
             Assert.Contains("infoScreen", kiosk.Show(Menu));
 
@@ -71,7 +71,7 @@ namespace SelvoRo.Tests
         [Fact]
         public void EnglishSwitchesTextsContentAndRebuildsTheList()
         {
-            using var kiosk = Start();
+            using var kiosk = Boot();
             kiosk.Run($"click {Menu}/exhibitsButton");
             kiosk.WaitShown("\"Паровозы\"", "UIRoot");
             kiosk.Run("click UIRoot/TrainListScreen/backButton");
@@ -88,7 +88,7 @@ namespace SelvoRo.Tests
         [Fact]
         public void SettingsPanelListsEverySettingByCategoryTogglesTheDlcAndRunsTheCacheActions()
         {
-            using var kiosk = Start();
+            using var kiosk = Boot();
             kiosk.Run("key LeftControl+LeftShift+S", "wait 0.1");
             var rows = kiosk.Show(Rows);
             Assert.Equal(new[] { "Фотогалерея", "Интерфейс", "Сцена", "Кэш" },
@@ -119,7 +119,7 @@ namespace SelvoRo.Tests
         [Fact]
         public void DlcDownloadsStaysInstalledDeletesAfterYesAndRunsItsProgram()
         {
-            var first = Start();
+            var first = Boot();
             var folder = Path.Combine(first.DataPath, "museum_guide");
             using (first)
             {
@@ -131,7 +131,7 @@ namespace SelvoRo.Tests
                 Assert.False(File.Exists(Path.Combine(folder, "temp.zip")));
             }
 
-            using var kiosk = Start(first);
+            using var kiosk = Boot(first);
             var dlc = kiosk.Show(Dlc);
             Assert.Contains("settingsButton", dlc);
             Assert.DoesNotContain("downloadButton", dlc);
