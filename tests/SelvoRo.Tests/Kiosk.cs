@@ -36,7 +36,9 @@ namespace SelvoRo.Tests
                     File.ReadAllText(file).Replace("127.0.0.1:5080", "127.0.0.1:" + Port));
             HeadlessPlayer.Reset();
             Resources.Root = resources;
+            // What a new process would start with: the static state SelvoRo keeps across scenes.
             TrainsBundle.OfflineMode = false;
+            ((System.Collections.IList)typeof(Settings).GetField("items", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             Start.Program.Open(new[] { "--persistentDataPath", DataPath }.Concat(args).ToArray());
         }
 

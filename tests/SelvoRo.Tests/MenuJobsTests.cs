@@ -1,4 +1,3 @@
-using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -17,10 +16,9 @@ namespace SelvoRo.Tests
         internal const string Dlc = Menu + "/DownloadController";
         internal const string DlcToggle = Rows + "/BooleanSettingItem[2]/input";
 
-        /// <summary>A kiosk start (or restart) as a new process would make it: Settings' static registry starts empty.</summary>
+        /// <summary>A kiosk start (or restart), up to its menu.</summary>
         internal static Kiosk Boot(Kiosk earlier = null, string serverData = null, params string[] args)
         {
-            ((IList)typeof(Settings).GetField("items", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             var kiosk = new Kiosk(earlier, serverData, true, args);
             kiosk.WaitForMenu();
             return kiosk;
