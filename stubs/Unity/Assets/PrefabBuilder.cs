@@ -103,6 +103,7 @@ namespace UnityEngine
             type = Concrete(type);
             if (type == null) return null;
             var c = go.GetComponent(type) ?? go.AddComponent(type);
+            if (c is Renderer r && r.sharedMaterials.Length == 0) r.sharedMaterial = new Material(new Shader("Standard")) { name = go.name }; // its one material slot
             if (chain.Count > 12 || chain.Contains(c)) return c;
             chain = new List<Component>(chain) { c };
             var entry = Layout[type.Name] as JObject;

@@ -28,13 +28,16 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> pressNext = new HashSet<KeyCode>();
         static bool mouseWanted, mouseHeld, mouseDown, mouseUp;
-        static Vector3 mouse = new Vector3(Screen.width / 2f, Screen.height / 2f);
+        static Vector3 nextMouse = new Vector3(Screen.width / 2f, Screen.height / 2f);
+        static Vector3 mouse = new Vector3(Screen.width / 2f, Screen.height / 2f), lastMouse;
         static Vector2 scrollNext;
 
         public static Vector3 mousePosition => mouse;
         public static Vector2 mouseScrollDelta { get; private set; }
-        public static int touchCount => 0;
-        public static Touch[] touches => Array.Empty<Touch>();
+        // The kiosk's touch screen: a press is also one touch, from its down frame (Began) to its up frame (Ended).
+        public static int touchCount => mouseDown || mouseHeld || mouseUp ? 1 : 0;
+        public static Touch[] touches => touchCount == 0 ? Array.Empty<Touch>() : new[] { new Touch { position = mouse, deltaPosition = mouseDown ? Vector3.zero : mouse - lastMouse,
+            phase = mouseDown ? TouchPhase.Began : mouseUp ? TouchPhase.Ended : mouse != lastMouse ? TouchPhase.Moved : TouchPhase.Stationary } };
 
         public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
         public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
@@ -45,13 +48,14 @@ namespace UnityEngine
 
         // Set by the player's commands; they take effect when the next frame starts.
         /// <summary>The left button held (true) or released (false) from the next frame on, the pointer at position.</summary>
-        internal static void SetMouse(bool isHeld, Vector3 position) { mouseWanted = isHeld; mouse = position; }
+        internal static void SetMouse(bool isHeld, Vector3 position) { mouseWanted = isHeld; nextMouse = position; }
         internal static void Scroll(Vector2 delta) => scrollNext += delta;
         /// <summary>Keys down (and held) for the next frame, released on the frame after.</summary>
         internal static void PressKeys(IEnumerable<KeyCode> keys) { foreach (var k in keys) pressNext.Add(k); }
 
         internal static void BeginFrame()
         {
+            lastMouse = mouse; mouse = nextMouse;
             mouseDown = mouseWanted && !mouseHeld;
             mouseUp = !mouseWanted && mouseHeld;
             mouseHeld = mouseWanted;
