@@ -14,7 +14,7 @@
 // A member reference is [path:][Type.]member: path of an object under this one ("" or "." itself, created when missing), Type a
 // component on it (added when missing; default: this type when no path is given), member a field or property. A value is JSON
 // (strings, numbers, bools, objects/arrays for [Serializable] data); "@path" or "@path:Type" refers to an object/component under
-// this one. A listener's value names the target component and its public method. Entries apply wherever their type is built.
+// this one (an array of them fills an array/list field). A listener's value names the target component and its public method. Entries apply wherever their type is built.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -276,16 +276,21 @@ namespace UnityEngine
             var p = f == null ? t.GetProperty(member, All) : null;
             var mt = f?.FieldType ?? p?.PropertyType ?? throw new MissingMemberException(t.Name, member);
             object v;
-            if (value.Type == JTokenType.String && ((string)value).StartsWith("@") && (typeof(Object).IsAssignableFrom(mt) || mt.IsArray || mt.IsGenericType))
+            var refs = value is JArray ja && ja.All(x => x.Type == JTokenType.String && ((string)x).StartsWith("@")) ? ja.Values<string>().ToArray()
+                : value.Type == JTokenType.String && ((string)value).StartsWith("@") ? new[] { (string)value } : null;
+            if (refs != null && (typeof(Object).IsAssignableFrom(mt) || mt.IsArray || mt.IsGenericType))
             {
                 var et = mt.IsArray ? mt.GetElementType() : mt.IsGenericType ? mt.GetGenericArguments()[0] : mt;
-                var refSpec = ((string)value).Substring(1);
-                var colon = refSpec.IndexOf(':');
-                var obj = Child(go, colon >= 0 ? refSpec.Substring(0, colon) : refSpec);
-                Object target = colon >= 0 ? Member(go, self, refSpec + ".x", chain).host : et == typeof(GameObject) ? obj : obj.GetComponent(et) ?? (et.IsAbstract ? null : BuildOn(obj, et, chain));
-                if (mt.IsArray) { var a = Array.CreateInstance(et, 1); a.SetValue(target, 0); v = a; }
-                else if (mt.IsGenericType) { var l = (IList)Activator.CreateInstance(mt); l.Add(target); v = l; }
-                else v = target;
+                var targets = refs.Select(r =>
+                {
+                    var refSpec = r.Substring(1);
+                    var colon = refSpec.IndexOf(':');
+                    var obj = Child(go, colon >= 0 ? refSpec.Substring(0, colon) : refSpec);
+                    return colon >= 0 ? Member(go, self, refSpec + ".x", chain).host : et == typeof(GameObject) ? obj : obj.GetComponent(et) ?? (et.IsAbstract ? null : BuildOn(obj, et, chain));
+                }).ToArray();
+                if (mt.IsArray) { var a = Array.CreateInstance(et, targets.Length); Array.Copy(targets, a, targets.Length); v = a; }
+                else if (mt.IsGenericType) { var l = (IList)Activator.CreateInstance(mt); foreach (var t1 in targets) l.Add(t1); v = l; }
+                else v = targets[0];
             }
             else v = value.ToObject(mt, Newtonsoft.Json.JsonSerializer.Create(new Newtonsoft.Json.JsonSerializerSettings { ContractResolver = Resources.UnityFields.Instance }));
             if (f != null) f.SetValue(host, v); else p.SetValue(host, v);

@@ -1,0 +1,48 @@
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+using SelvoRo.Bundles;
+using UnityEngine;
+using Xunit;
+
+namespace SelvoRo.Tests
+{
+    /// <summary>The rule the 3D view's model download rests on: BundleLoader's manifest CRC comparison.</summary>
+    public class ExhibitRulesTests
+    {
+        private sealed class MemoryLoader : BundleLoader
+        {
+            public string Crc, Asset;
+            public int Downloads;
+            protected override Task<string> LoadManifest(string name) => Task.FromResult($"ManifestFileVersion: 0\nCRC: {Crc}\n");
+            protected override Task<Stream> LoadBundle(string name)
+            {
+                Downloads++;
+                return Task.FromResult<Stream>(new MemoryStream(Encoding.UTF8.GetBytes($"bundle {name}\nasset {Asset}\n")));
+            }
+        }
+
+        [Fact]
+        public void SameCrcReusesTheDiskCopyAChangedOneDownloadsAgainAndOfflineUsesDisk()
+        {
+            HeadlessPlayer.Reset();
+            Application.persistentDataPath = Kiosk.Temp();
+
+            Assert.Equal(("model_v1", 1), Load(new MemoryLoader { Crc = "1", Asset = "model_v1" }));
+            Assert.Equal(("model_v1", 0), Load(new MemoryLoader { Crc = "1", Asset = "model_v2" }));
+            Assert.Equal(("model_v2", 1), Load(new MemoryLoader { Crc = "2", Asset = "model_v2" }));
+            Assert.Equal(("model_v2", 0), Load(new MemoryLoader { Crc = "3", Asset = "model_v3", OfflineMode = true }));
+            HeadlessPlayer.Reset();
+        }
+
+        /// <summary>Loads the bundle "model" with a fresh loader: the asset it holds and how many downloads it took.</summary>
+        private static (string, int) Load(MemoryLoader loader)
+        {
+            var task = loader.GetBundleByName("model");
+            Assert.True(HeadlessPlayer.WaitUntil(() => task.IsCompleted, 5));
+            var asset = task.Result.GetAllAssetNames()[0];
+            AssetBundle.UnloadAllAssetBundles(true);
+            return (asset, loader.Downloads);
+        }
+    }
+}
