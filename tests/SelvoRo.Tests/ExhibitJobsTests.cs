@@ -83,6 +83,8 @@ namespace SelvoRo.Tests
             // Four pages: the current one and its neighbour loaded, the far ones not.
             kiosk.WaitUntil(() => Pages(kiosk)[1]);
             Assert.Equal(new[] { true, true, false, false }, Pages(kiosk));
+            // The numbers count up to their values.
+            Assert.InRange(int.Parse(Texts(kiosk.Show($"{Card}/RightPanelFull"), "text")[0]), 1, 64);
             kiosk.Run("wait 2");
             Assert.Equal(new[] { "Конструкционная скорость, км/ч", "65", "Вес в рабочем состоянии, т", "102" },
                 Texts(kiosk.Show($"{Card}/RightPanelFull"), "title", "text"));
