@@ -1,4 +1,5 @@
 using System.IO;
+using SelvoRo.UI.Desktop;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,8 @@ namespace SelvoRo.Tests
             var menu = kiosk.WaitForMenu();
             Assert.DoesNotContain("updateVersionPanel", menu);
             Assert.NotNull(Shader.Find("Museum/Standard"));
+            var pulsing = Object.FindObjectOfType<MainScreenDesktop>().transform.Find("museum360Button");
+            kiosk.WaitUntil(() => pulsing.localScale != Vector3.one);
 
             kiosk.Run("click UIRoot/MainScreenDesktop/exhibitsButton");
             kiosk.WaitShown("TrainListScreen", "UIRoot");
