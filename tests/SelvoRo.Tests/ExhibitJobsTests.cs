@@ -160,7 +160,7 @@ namespace SelvoRo.Tests
         [Fact]
         public void TheCardTakesTheFirstTwoMainCharacteristicsSpeedFirstAndTheGridPacksTwentyRows()
         {
-            var data = CopyServerData();
+            var data = Kiosk.CopyServerData();
             var file = Path.Combine(data, "api", "ru", "exhibit", "101.json");
             var rows = string.Concat(Enumerable.Range(1, 20).Select(i => $"\\nПараметр {i}\\n{i}")).Substring(2);
             File.WriteAllText(file, File.ReadAllText(file)
@@ -181,7 +181,7 @@ namespace SelvoRo.Tests
         [Fact]
         public void ASecondStartReadsTheIconFromTheDiskCache()
         {
-            var data = CopyServerData();
+            var data = Kiosk.CopyServerData();
             var first = OpenList(new Kiosk(serverData: data));
             using (first)
             {
@@ -305,18 +305,5 @@ namespace SelvoRo.Tests
 
         private static Vector2 GridSpacing() => Object.FindObjectsOfType<UnityEngine.UI.GridLayoutGroup>()
             .First(g => g.gameObject.activeInHierarchy).spacing;
-
-        internal static string CopyServerData()
-        {
-            var target = Kiosk.Temp();
-            var source = ContentServer.Server.DefaultDataFolder();
-            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(target, Path.GetRelativePath(source, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            return target;
-        }
     }
 }

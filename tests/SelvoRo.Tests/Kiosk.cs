@@ -72,6 +72,20 @@ namespace SelvoRo.Tests
             return Show("UIRoot");
         }
 
+        /// <summary>A copy of the shipped server data, for a test that changes what the server answers.</summary>
+        public static string CopyServerData()
+        {
+            var target = Temp();
+            var source = ContentServer.Server.DefaultDataFolder();
+            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(target, Path.GetRelativePath(source, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            return target;
+        }
+
         public static string Temp()
         {
             var dir = Path.Combine(Path.GetTempPath(), "selvoro-tests", Guid.NewGuid().ToString("N"));

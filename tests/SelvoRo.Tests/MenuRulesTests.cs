@@ -37,14 +37,7 @@ namespace SelvoRo.Tests
         [Fact]
         public void RefreshingDataRefetchesInsteadOfAnsweringFromTheTextCache()
         {
-            var data = Kiosk.Temp();
-            var source = ContentServer.Server.DefaultDataFolder();
-            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(data, Path.GetRelativePath(source, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
+            var data = Kiosk.CopyServerData();
             using var kiosk = Boot(serverData: data);
             var groups = Path.Combine(data, "api", "ru", "exhibit_group.json");
             File.WriteAllText(groups, File.ReadAllText(groups).Replace("Паровозы", "Паровозы и тендеры"));

@@ -25,7 +25,7 @@ namespace SelvoRo.Tests
         [Fact]
         public void ADifferentServerVersionShowsTheUpdatePanelWithTheMenuUnwired()
         {
-            var data = CopyServerData();
+            var data = Kiosk.CopyServerData();
             File.WriteAllText(Path.Combine(data, "api", "ru", "version.json"), "{\"desktop\":\"2.0.0\"}");
 
             using (var kiosk = new Kiosk(serverData: data))
@@ -77,19 +77,6 @@ namespace SelvoRo.Tests
             kiosk.Run("key Escape");
             Assert.True(HeadlessPlayer.HasQuit);
             Assert.Null(Shader.Find("Museum/Standard"));
-        }
-
-        private static string CopyServerData()
-        {
-            var target = Kiosk.Temp();
-            var source = ContentServer.Server.DefaultDataFolder();
-            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(target, Path.GetRelativePath(source, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            return target;
         }
     }
 }

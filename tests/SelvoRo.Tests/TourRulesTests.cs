@@ -16,14 +16,7 @@ namespace SelvoRo.Tests
         [Fact]
         public void PoisArePlacedUpToTheFirstUnsupportedOneAndArrowsAndPoisTurnByTheNorthAngle()
         {
-            var data = Kiosk.Temp();
-            var source = ContentServer.Server.DefaultDataFolder();
-            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(data, Path.GetRelativePath(source, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
+            var data = Kiosk.CopyServerData();
             var exhibit = Path.Combine(data, "api", "ru", "exhibit", "101.json");
             File.WriteAllText(exhibit, File.ReadAllText(exhibit).Replace("{\"id\":3,", // a video POI (type 5) before the tender
                 "{\"id\":9,\"exhibit_id\":101,\"short_name\":\"Видео\",\"type\":5,\"x360\":1,\"y360\":0,\"z360\":5,\"photo\":[]},{\"id\":3,"));
