@@ -15,12 +15,11 @@ namespace SelvoRo.Tests
         public void TheListShowsCategoriesAndModelledExhibitsAndACategoryFiltersThem()
         {
             using var kiosk = OpenList();
-            kiosk.WaitShown("img [image 8x8]", $"{List}/exhibitsScrollRect/Content/TrainInfoItemButton[2]");
-            var list = kiosk.Show(List);
+            var list = "";
+            kiosk.WaitUntil(() => Regex.Matches(list = kiosk.Show(List), @"img \[image 8x8\]").Count == 3); // each icon downloaded
             Assert.Equal(new[] { "Все", "Паровозы", "Тепловозы", "Вагоны и дрезины" }, Texts(kiosk.Show($"{List}/categoriesContent"), "nameText"));
             Assert.Equal(new[] { "Паровоз Эм-721-83", "Тепловоз ТЭ3-7640", "Паровоз Ов-324" }, Cards(list));
             Assert.Contains("typeText \"Тепловоз\"", list);
-            Assert.Equal(3, Regex.Matches(list, @"img \[image 8x8\]").Count);
 
             kiosk.Run($"click {List}/categoriesContent/CategoryView[1]/toggle", "wait 0.5");
             Assert.Equal(new[] { "Паровоз Эм-721-83", "Паровоз Ов-324" }, Cards(kiosk.Show(List)));
@@ -90,6 +89,7 @@ namespace SelvoRo.Tests
                 Texts(kiosk.Show($"{Card}/RightPanelFull"), "title", "text"));
 
             kiosk.Run($"drag {Card}/photoCarousel -400 0", "wait 1", $"drag {Card}/photoCarousel -400 0", "wait 1", $"drag {Card}/photoCarousel -400 0", "wait 1");
+            kiosk.WaitUntil(() => Pages(kiosk)[3]);
             Assert.Equal(new[] { false, true, true, true }, Pages(kiosk));
             kiosk.Run($"click {Card}/photoCarousel/zoomInButton", "wait 1");
             Assert.Contains("zoomOutButton [button]", kiosk.Show($"{Card}/photoCarousel"));

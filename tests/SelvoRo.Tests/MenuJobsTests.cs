@@ -123,7 +123,6 @@ namespace SelvoRo.Tests
             {
                 first.Run("key LeftControl+LeftShift+S", "wait 0.1", $"click {DlcToggle}", "key LeftControl+LeftShift+S");
                 first.Run($"click {Dlc}/downloadButton");
-                Assert.Contains("cancelImage", first.Show(Dlc));
                 first.WaitShown("settingsButton", Dlc);
                 Assert.True(File.Exists(Path.Combine(folder, "run.sh")));
                 Assert.False(File.Exists(Path.Combine(folder, "temp.zip")));

@@ -76,6 +76,7 @@ namespace SelvoRo.Tests
 
                 first.Run($"click {Dlc}/downloadButton");
                 first.WaitUntil(() => filler.fillAmount > 0);
+                Assert.Contains("cancelImage", first.Show(Dlc));
                 first.Run($"click {Dlc}/downloadButton");
                 try { client.GetStream().Write(zip, zip.Length / 2, zip.Length - zip.Length / 2); } catch (System.IO.IOException) { }
                 first.Run("wait 0.5");

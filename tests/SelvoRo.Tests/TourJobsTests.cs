@@ -115,6 +115,7 @@ namespace SelvoRo.Tests
 
             kiosk.Run("click " + screen + "/backButton");
             kiosk.WaitShown("MainScreenDesktop", "UIRoot");
+            kiosk.WaitUntil(() => tour.CurrentPanorama == null); // reset once the fade has gone, before the menu takes a click
             Assert.DoesNotContain("NavigationPoint", kiosk.Show());
             kiosk.Run("click UIRoot/MainScreenDesktop/museum360Button");
             kiosk.WaitUntil(() => kiosk.Show("UIRoot").Contains("OutOfMuseumScreen") && !tour.isBusy);
