@@ -18,7 +18,6 @@ namespace Unity.Collections
         public bool IsCreated => items != null;
         public T this[int index] { get => items[index]; set => items[index] = value; }
         public T[] ToArray() => (T[])items.Clone();
-        public void CopyFrom(T[] array) => Array.Copy(array, items, items.Length);
         public void CopyTo(T[] array) => Array.Copy(items, array, items.Length);
         public void Dispose() => items = null;
         public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)items).GetEnumerator();

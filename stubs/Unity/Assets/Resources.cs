@@ -55,7 +55,6 @@ namespace UnityEngine
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { result = Load(path, type) };
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-        public static void UnloadAsset(Object asset) { }
 
         /// <summary>
         /// Builds an object carrying `type` (a Component) with its serialized fields filled blank and its layout applied, named

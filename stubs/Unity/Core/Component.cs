@@ -64,8 +64,6 @@ namespace UnityEngine
             }
         }
 
-        internal bool Has(string message) => Message(GetType(), message) != null;
-
         internal object Send(string message)
         {
             var m = Message(GetType(), message);

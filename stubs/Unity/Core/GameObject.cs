@@ -12,7 +12,6 @@ namespace UnityEngine
         internal bool asset; // a prefab/asset root: lives outside the scene, gets no lifecycle calls
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool isStatic { get; set; }
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
@@ -110,8 +109,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindWithTag(string tag) => HeadlessPlayer.roots.ToArray().SelectMany(r => r.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.gameObject.tag == tag)?.gameObject;
 
         internal void DestroyNow()
         {

@@ -44,7 +44,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
         public static bool GetKey(KeyCode key) => held.Contains(key) || key == KeyCode.Mouse0 && mouseHeld;
         public static bool GetKeyDown(KeyCode key) => down.Contains(key) || key == KeyCode.Mouse0 && mouseDown;
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key) || key == KeyCode.Mouse0 && mouseUp;
 
         // Set by the player's commands; they take effect when the next frame starts.
         /// <summary>The left button held (true) or released (false) from the next frame on, the pointer at position.</summary>
@@ -84,8 +83,6 @@ namespace UnityEngine
         public static implicit operator LayerMask(int v) => new LayerMask { m_Mask = v };
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
         public static int NameToLayer(string name) { var i = Array.IndexOf(names, name); return i >= 0 ? i : Layers.IndexOf(name) is var j && j >= 0 ? 8 + j : -1; }
-        public static string LayerToName(int layer) => layer < names.Length ? names[layer] : layer - 8 < Layers.Count && layer >= 8 ? Layers[layer - 8] : "";
-        public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
         /// <summary>User layers (8 on) in order, as the project's settings would name them.</summary>
         public static readonly List<string> Layers = new List<string>();
     }

@@ -13,7 +13,6 @@ namespace UnityEngine
         internal static double timeD, unscaledD;
         public static float timeScale { get; set; } = 1;
         public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledD;
         public static float deltaTime => Step * timeScale;
         public static float unscaledDeltaTime => Step;
         public static int frameCount { get; private set; }
@@ -119,7 +118,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0) => Data.TryGetValue(key, out var v) && (v is double || v is long) ? Convert.ToSingle(v) : defaultValue;
         public static bool HasKey(string key) => Data.ContainsKey(key);
         public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);

@@ -47,7 +47,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public bool IsChildOf(Transform p) { for (var t = this; t; t = t.parentT) if (t == p) return true; return false; }
 
         public void SetParent(Transform p) => SetParent(p, true);
 
@@ -69,9 +68,6 @@ namespace UnityEngine
             if (wasLive != go.Live) go.RefreshHierarchy();
         }
 
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-        public int GetSiblingIndex() => parentT ? parentT.children.IndexOf(this) : HeadlessPlayer.roots.IndexOf(go);
-
         public void SetSiblingIndex(int index)
         {
             var list = parentT ? parentT.children : null;
@@ -81,7 +77,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public Transform Find(string n)
         {
@@ -99,10 +94,6 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
         public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-        public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
 
 
         public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
@@ -133,7 +124,6 @@ namespace UnityEngine
         public Vector2 sizeDelta { get => size; set => size = value; }
         public Vector2 pivot { get => piv; set => piv = value; }
         public Vector2 anchoredPosition { get => new Vector2(localPos.x, localPos.y); set => localPosition = new Vector3(value.x, value.y, localPos.z); }
-        public Vector3 anchoredPosition3D { get => localPos; set => localPosition = value; }
         public Vector2 offsetMin { get => anchoredPosition - Vector2.Scale(size, piv); set { var d = value - offsetMin; size -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - piv); } }
         public Vector2 offsetMax { get => anchoredPosition + Vector2.Scale(size, Vector2.one - piv); set { var d = value - offsetMax; size += d; anchoredPosition += Vector2.Scale(d, piv); } }
 
@@ -148,42 +138,5 @@ namespace UnityEngine
                 return new Rect(-piv.x * s.x, -piv.y * s.y, s.x, s.y);
             }
         }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float value)
-        {
-            var i = (int)axis;
-            var s = size;
-            s[i] = value - ParentSize[i] * (aMax[i] - aMin[i]);
-            size = s;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float sz)
-        {
-            var axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            var end = edge == Edge.Top || edge == Edge.Right;
-            var a = end ? 1f : 0f;
-            var mn = aMin; var mx = aMax; mn[axis] = a; mx[axis] = a; aMin = mn; aMax = mx;
-            var s = size; s[axis] = sz; size = s;
-            var p = anchoredPosition; p[axis] = end ? -inset - sz * (1 - piv[axis]) : inset + sz * piv[axis]; anchoredPosition = p;
-        }
-
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
-
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
-        }
-
-        public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
     }
 }

@@ -21,10 +21,6 @@ namespace UnityEngine.Events
         [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         [NonSerialized] private List<Delegate> m_Calls = new List<Delegate>();
 
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
-        public Object GetPersistentTarget(int index) => m_PersistentCalls[index].target;
-        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].methodName;
-
         internal void AddPersistentListener(Object target, string methodName) =>
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
 

@@ -27,7 +27,6 @@ namespace UnityEngine
             SynchronizationContext.SetSynchronizationContext(context);
         }
 
-        public static SynchronizationContext Context => context;
         public static IEnumerable<GameObject> SceneRoots => roots.ToArray();
         public static bool HasQuit { get; internal set; }
         public static bool Quitting { get; internal set; }

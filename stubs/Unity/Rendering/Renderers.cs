@@ -16,7 +16,6 @@ namespace UnityEngine
         public static Shader Find(string name) => loaded.LastOrDefault(s => s && s.name == name);
         public static int PropertyToID(string name) { lock (ids) { if (!ids.TryGetValue(name, out var id)) { id = ids[name] = idNames.Count; idNames.Add(name); } return id; } }
         internal static string IdName(int id) { lock (ids) return idNames[id]; }
-        public bool isSupported => true;
     }
 
     public class Material : Object
@@ -29,7 +28,6 @@ namespace UnityEngine
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureScale { get { var v = GetVector("_MainTex_ST"); return new Vector2(v.x, v.y); } set => SetVector("_MainTex_ST", value); }
 
         T Get<T>(string n, T def) => props.TryGetValue(n, out var v) && v is T t ? t : def;
         public bool HasProperty(string n) => props.ContainsKey(n);
@@ -61,9 +59,7 @@ namespace UnityEngine
         Material[] shared = Array.Empty<Material>();
         bool own;
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public Material sharedMaterial { get => shared.Length > 0 ? shared[0] : null; set { shared = new[] { value }; own = false; } }
         public Material[] sharedMaterials { get => (Material[])shared.Clone(); set { shared = (Material[])value.Clone(); own = false; } }
 
@@ -86,8 +82,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public Vector2 size { get; set; } = Vector2.one;
     }
 
@@ -95,17 +89,11 @@ namespace UnityEngine
     {
         Vector3[] positions = { Vector3.zero, Vector3.forward };
         public int positionCount { get => positions.Length; set => Array.Resize(ref positions, value); }
-        public bool useWorldSpace { get; set; } = true;
         public bool loop { get; set; }
-        public float startWidth { get; set; } = 1;
-        public float endWidth { get; set; } = 1;
         public float widthMultiplier { get; set; } = 1;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
         public Vector3 GetPosition(int index) => positions[index];
         public void SetPositions(Vector3[] ps) { for (var i = 0; i < ps.Length && i < positions.Length; i++) positions[i] = ps[i]; }
-        public int GetPositions(Vector3[] ps) { var n = Math.Min(ps.Length, positions.Length); Array.Copy(positions, ps, n); return n; }
     }
 
     public sealed class Mesh : Object
@@ -118,7 +106,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         Mesh m;
-        public Mesh sharedMesh { get => m; set => m = value; }
         public Mesh mesh { get => m ??= new Mesh(); set => m = value; }
     }
 
@@ -127,16 +114,13 @@ namespace UnityEngine
     {
         public float fieldOfView { get; set; } = 60;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000;
         public float depth { get; set; }
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5;
-        public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public int pixelWidth => targetTexture ? targetTexture.width : (int)(Screen.width * rect.width);
         public int pixelHeight => targetTexture ? targetTexture.height : (int)(Screen.height * rect.height);
-        public Rect pixelRect => new Rect(0, 0, pixelWidth, pixelHeight);
         public float aspect => (float)pixelWidth / pixelHeight;
 
         public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.enabled).OrderBy(c => c.depth).ToArray();

@@ -91,7 +91,6 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
         public bool IsCreated() => true;
         public bool Create() => true;
         public void Release() { }

@@ -19,9 +19,6 @@ namespace TMPro
         CaplineLeft = 8193, Capline = 8194, CaplineRight = 8196, Converted = 65535
     }
 
-    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64 }
-    public enum TextOverflowModes { Overflow, Ellipsis, Masking, Truncate, ScrollRect, Page, Linked }
-
     public class TMP_FontAsset : ScriptableObject { }
 
     // Concrete here (unlike TextMesh Pro) so a blank prefab can carry a plain text for a TMP_Text field.
@@ -30,12 +27,7 @@ namespace TMPro
         [SerializeField] protected string m_text = "";
         public TMP_FontAsset font;
         public float fontSize = 36;
-        public FontStyles fontStyle;
         public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
-        public bool enableWordWrapping = true;
-        public bool richText = true;
-        public TextOverflowModes overflowMode;
-        public int maxVisibleCharacters = 99999;
 
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
         public void SetText(string sourceText) => text = sourceText;
@@ -44,7 +36,6 @@ namespace TMPro
         // Measured plainly: half the font size per character, 1.2 lines of font size per line.
         public float preferredWidth => (m_text.Length == 0 ? 0 : m_text.Split('\n').Max(l => l.Length)) * fontSize * 0.5f;
         public float preferredHeight => m_text.Split('\n').Length * fontSize * 1.2f;
-        public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) { }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
@@ -69,7 +60,6 @@ namespace TMPro
         public bool isFocused { get; private set; }
 
         public string text { get => m_Text; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         private void SetText(string value, bool sendCallback)
         {
@@ -150,7 +140,6 @@ namespace TMPro
         public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
         public void AddOptions(List<string> options) => AddOptions(options.Select(o => new OptionData(o)).ToList());
         public void AddOptions(List<Sprite> options) => AddOptions(options.Select(o => new OptionData(o)).ToList());
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
 
         // The open list: a child "Dropdown List" holding a toggle "Item i: text" per option; choosing one closes it.
         public void Show()

@@ -166,8 +166,6 @@ namespace UnityEngine.UI
             if (fitter != null && fitter.enabled) { fitter.Fit(); if (group != null && group.enabled) group.Arrange(); }
         }
 
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-
         // A layout element's preferred size: LayoutElement, then its layout group, then its text, else its current size.
         internal static Vector2 Preferred(RectTransform rt)
         {

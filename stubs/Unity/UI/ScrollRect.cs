@@ -91,8 +91,6 @@ namespace UnityEngine.UI
             if (Mathf.Abs(content.anchoredPosition[axis] - pos[axis]) > 0.01f) { content.anchoredPosition = pos; NotifyIfMoved(); }
         }
 
-        public void StopMovement() => velocity = Vector2.zero;
-
         // Offset that brings the content back to cover the view (zero when unrestricted).
         private Vector2 CalculateOffset(Vector2 delta)
         {

@@ -111,14 +111,6 @@ namespace UnityEngine.UI
                 if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
         }
         public bool AnyTogglesOn() => m_Toggles.Any(t => t != null && t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t != null && t.isOn);
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            var old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var t in m_Toggles.ToArray()) if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-            m_AllowSwitchOff = old;
-        }
     }
 
     public class Slider : Selectable, IDragHandler
@@ -130,8 +122,6 @@ namespace UnityEngine.UI
         public bool wholeNumbers;
         public SliderEvent onValueChanged = new SliderEvent();
 
-        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
         public float value { get => m_Value; set => Set(value, true); }
         public float normalizedValue
         {
