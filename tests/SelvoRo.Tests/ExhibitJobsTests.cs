@@ -114,6 +114,11 @@ namespace SelvoRo.Tests
             Assert.Contains("carouselItems", card);
             Assert.DoesNotContain("menuItems", card);
             Assert.Contains("nextButtonTransform", card);
+            // Only the shown page's dot is on, whichever way the page changes (it is the last page here).
+            kiosk.Run($"click {Card}/photoTransform/prevButtonTransform", "wait 1", $"click {Card}/photoTransform/prevButtonTransform", "wait 1",
+                $"click {Card}/photoTransform/nextButtonTransform", "wait 1");
+            Assert.Equal(new[] { "off", "off", "on", "off" },
+                Regex.Matches(kiosk.Show($"{Card}/photoCarousel/Pagination"), @"PageCircle\(Clone\) \[(on|off)\]").Select(m => m.Groups[1].Value));
             kiosk.Run("key Escape", "wait 1");
             card = kiosk.Show(Card);
             Assert.Contains("menuItems", card);

@@ -6,7 +6,7 @@ namespace UnityEngine.UI.Extensions
     /// <summary>
     /// Pages are the children of the ScrollRect's content, laid out left to right one page (this rect) wide; the content
     /// is sized to hold them and anchored at the view's left edge. Next/previous and a drag past the swipe thresholds
-    /// change the page; the content then glides to it and the page's pagination toggle turns on.
+    /// change the page; the content then glides to it and only the page's pagination toggle is on.
     /// </summary>
     [RequireComponent(typeof(ScrollRect))]
     public class HorizontalScrollSnap : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerClickHandler
@@ -83,9 +83,12 @@ namespace UnityEngine.UI.Extensions
             currentPage = Mathf.Clamp(page, 0, Mathf.Max(0, content.childCount - 1));
             moving = !instant;
             if (instant) content.anchoredPosition = new Vector2(-currentPage * PageWidth, content.anchoredPosition.y);
-            if (Pagination == null || currentPage >= Pagination.transform.childCount) return;
-            var toggle = Pagination.transform.GetChild(currentPage).GetComponent<Toggle>();
-            if (toggle != null) toggle.isOn = true;
+            if (Pagination == null) return;
+            for (int i = 0; i < Pagination.transform.childCount; i++)
+            {
+                var toggle = Pagination.transform.GetChild(i).GetComponent<Toggle>();
+                if (toggle != null) toggle.isOn = i == currentPage;
+            }
         }
 
         public void AddChild(GameObject page)
