@@ -335,7 +335,7 @@ public class Train3DViewScreen : BaseScreen
 
         // Overrides the show3DCharacteristics setting applied in PreShow when there is nothing to
         // show.
-        characteristicsContainer.SetActive(charactiristics.Count != 0);
+        characteristicsContainer.SetActive(charactiristics.Count != 0 && Settings.Get<bool>("show3DCharacteristics"));
 
         if (charactiristics.Count > 0)
         {

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using SelvoRo.Bundles;
@@ -7,7 +8,7 @@ using Xunit;
 
 namespace SelvoRo.Tests
 {
-    /// <summary>The rule the 3D view's model download rests on: BundleLoader's manifest CRC comparison.</summary>
+    /// <summary>The rules the 3D view rests on: BundleLoader's manifest CRC comparison, the characteristics setting.</summary>
     public class ExhibitRulesTests
     {
         private sealed class MemoryLoader : BundleLoader
@@ -33,6 +34,28 @@ namespace SelvoRo.Tests
             Assert.Equal(("model_v2", 1), Load(new MemoryLoader { Crc = "2", Asset = "model_v2" }));
             Assert.Equal(("model_v2", 0), Load(new MemoryLoader { Crc = "3", Asset = "model_v3", OfflineMode = true }));
             HeadlessPlayer.Reset();
+        }
+
+        [Fact]
+        public void WithShow3DCharacteristicsOffTheNextExhibitKeepsThemHidden()
+        {
+            using var kiosk = new Kiosk();
+            kiosk.WaitForMenu();
+            var setting = Settings.Items.OfType<ValuableSettingAttributes>().First(s => s.Name == "show3DCharacteristics");
+            try
+            {
+                setting.SetValue(false);
+                kiosk.Run("click UIRoot/MainScreenDesktop/expo3DButton");
+                kiosk.WaitShown("steam_ov", "SceneTrain3D");
+                kiosk.WaitUntil(() => !kiosk.Show(ExhibitJobsTests.View3D).Contains("AssetLoadingPanel"));
+                kiosk.Run($"click {ExhibitJobsTests.View3D}/nextButton");
+                kiosk.WaitShown("Title \"Паровоз Эм-721-83\"", ExhibitJobsTests.View3D);
+                Assert.DoesNotContain("characteristicsContainer", kiosk.Show(ExhibitJobsTests.View3D));
+            }
+            finally
+            {
+                setting.SetValue(true);
+            }
         }
 
         /// <summary>Loads the bundle "model" with a fresh loader: the asset it holds and how many downloads it took.</summary>
