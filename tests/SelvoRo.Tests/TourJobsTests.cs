@@ -109,8 +109,7 @@ namespace SelvoRo.Tests
             kiosk.Run("drag FlipSphere/vrSphera 200 0");
             Assert.Equal(Mathf.Repeat(yaw - 20, 360), camera.transform.eulerAngles.y, 1);
             var fov = camera.fieldOfView;
-            typeof(Input).GetMethod("Scroll", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new Vector2(0, 6) });
-            HeadlessPlayer.Step();
+            kiosk.Run("scroll 6");
             Assert.Equal(fov - 6 * 5 / 60f, camera.fieldOfView, 3);
 
             kiosk.Run("click " + screen + "/backButton");

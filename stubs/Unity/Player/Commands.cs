@@ -1,4 +1,4 @@
-// Stand-in for the Unity player's input and screen: the text commands of the headless player (show, click, tap, drag, type, key, wait, quit).
+// Stand-in for the Unity player's input and screen: the text commands of the headless player (show, click, tap, drag, type, key, scroll, wait, quit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -32,6 +32,7 @@ namespace UnityEngine
                     case "drag": Drag(rest); break;
                     case "type": Type(rest); break;
                     case "key": Key(rest); break;
+                    case "scroll": Input.Scroll(new Vector2(0, Number(rest))); HeadlessPlayer.Step(); break;
                     case "wait": HeadlessPlayer.RunFor(Number(rest)); break;
                     case "quit": Application.Quit(); break;
                     default: throw new CommandError($"unknown command: {verb}");
