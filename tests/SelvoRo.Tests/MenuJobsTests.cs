@@ -123,7 +123,7 @@ namespace SelvoRo.Tests
             {
                 first.Run("key LeftControl+LeftShift+S", "wait 0.1", $"click {DlcToggle}", "key LeftControl+LeftShift+S");
                 first.Run($"click {Dlc}/downloadButton");
-                first.WaitShown("settingsButton", Dlc);
+                Assert.DoesNotContain("installImage", first.WaitShown("settingsButton", Dlc));
                 Assert.True(File.Exists(Path.Combine(folder, "run.sh")));
                 Assert.False(File.Exists(Path.Combine(folder, "temp.zip")));
             }

@@ -54,10 +54,10 @@ namespace SelvoRo.Tests
 
             kiosk.Run("click " + Pois + "/InfoPointObjectMain/circleBtn");
             kiosk.WaitShown("Тендер", Pois);
-            ClickUntil(kiosk, Pois + "/InfoPointObject[1]/circleBtn", () => kiosk.Show("UIRoot").Contains("infoPanel"));
+            ClickUntil(kiosk, Pois + "/InfoPointObject[0]/circleBtn", () => kiosk.Show("UIRoot").Contains("infoPanel"));
             var panel = kiosk.Show(Panel);
-            Assert.Contains("nameText \"Тендер\"", panel);
-            Assert.Contains("Тендер вмещал 23 т угля", panel);
+            Assert.Contains("nameText \"Кабина машиниста\"", panel);
+            Assert.Contains("descriptionText \"Пульт управления\"", panel);
             Assert.DoesNotContain("InfoPointObjectMain", kiosk.Show(Pois));
 
             var infoPanel = Private<POIInfoPanel>(Find<OutOfMuseumScreen>(), "infoPanel");
@@ -66,10 +66,11 @@ namespace SelvoRo.Tests
             kiosk.WaitShown("InfoPointObjectMain", Pois);
             kiosk.WaitUntil(() => !kiosk.Show("UIRoot").Contains("infoPanel"));
 
-            ClickUntil(kiosk, Pois + "/InfoPointObject[0]/circleBtn", () => kiosk.Show("UIRoot").Contains("infoPanel"));
+            ClickUntil(kiosk, Pois + "/InfoPointObject[1]/circleBtn", () => kiosk.Show("UIRoot").Contains("infoPanel"));
             panel = kiosk.Show(Panel);
-            Assert.Contains("nameText \"Кабина машиниста\"", panel);
-            Assert.Contains("descriptionText \"Пульт управления\"", panel);
+            Assert.Contains("nameText \"Тендер\"", panel);
+            Assert.Contains("Тендер вмещал 23 т угля", panel);
+            Assert.DoesNotContain("Пульт управления", panel); // no photo caption left from the photo POI
 
             kiosk.Run("key Escape");
             Assert.True(HeadlessPlayer.HasQuit);
