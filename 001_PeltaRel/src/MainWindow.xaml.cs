@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -235,7 +236,7 @@ function addSymbolToActiveInput( s )
 
             await internalWebView.EnsureCoreWebView2Async(env);
 
-            InitEvents();
+            await InitEvents();
             
             var settings = internalWebView.CoreWebView2.Settings;
 
@@ -292,7 +293,7 @@ function addSymbolToActiveInput( s )
             enSymbolsRow.Visibility = enSymbolsRow.Visibility == Visibility.Collapsed ? Visibility.Visible : Visibility.Collapsed;
         }
 
-        private async void InitEvents()
+        private async Task InitEvents()
         {
             // The script is registered before the first Source is set in InitializeWebView, so
             // every document, the first one included, gets the focus and blur hooks and the typing
