@@ -26,8 +26,9 @@ using UnityEngine.Events;
             ActionSettingTaskAction action
         ) : base(SettingType.ACTION, name, verboseName, group, hint)
         {
-            Action = new(() => {
-                action();
+            // Awaited so that a failure is reported, not dropped with the task.
+            Action = new(async () => {
+                await action();
             });
         }
     }

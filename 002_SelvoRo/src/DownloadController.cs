@@ -78,7 +78,7 @@ public class DownloadController : MonoBehaviour
         filler.fillAmount = 0;
 
         // Download zip
-        HttpClient client = new();
+        using HttpClient client = new();
         if(File.Exists(temp_file))
             File.Delete(temp_file);
         IProgress<float> progress = new Progress<float>(OnDownloadProgress);
@@ -86,7 +86,7 @@ public class DownloadController : MonoBehaviour
         try {
             using(Stream file = new FileStream(temp_file, FileMode.Create, FileAccess.Write, FileShare.None))
                 await client.DownloadAsync(target_link, file, progress, token);
-        } catch(TaskCanceledException) {
+        } catch(Exception e) when(e is OperationCanceledException || e is HttpRequestException || e is IOException) {
             is_downloading = false;
             return;
         }
@@ -100,7 +100,12 @@ public class DownloadController : MonoBehaviour
         installText.gameObject.SetActive(true);
 
         // Unzipping
-        await Unzip(temp_file, target_path);
+        try {
+            await Unzip(temp_file, target_path);
+        } catch(OperationCanceledException) {
+            is_downloading = false;
+            return;
+        }
         File.Delete(temp_file);
 
         downloadButton.gameObject.SetActive(false);
@@ -119,11 +124,15 @@ public class DownloadController : MonoBehaviour
 
         JobHandle handle = job.Schedule();
 
-        while (!handle.IsCompleted)
-            await Task.Delay(100, token);
-
-        job.source.Dispose();
-        job.target.Dispose();
+        try {
+            while (!handle.IsCompleted)
+                await Task.Delay(100, token);
+        } finally {
+            // A cancel leaves the job running, so it is waited for before its arrays are freed.
+            handle.Complete();
+            job.source.Dispose();
+            job.target.Dispose();
+        }
     }
 
     private void OnDownloadProgress(float value)

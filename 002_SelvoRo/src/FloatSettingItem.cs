@@ -13,7 +13,8 @@ using UnityEngine;
             label.text = data.VerboseName;
             input.text = data.GetValue<float>().ToString();
             input.onEndEdit.AddListener(newValue => {
-                data.SetValue(float.Parse(newValue));
+                if (float.TryParse(newValue, out var value))
+                    data.SetValue(value);
             });
         }
     }

@@ -12,7 +12,8 @@ using UnityEngine;
             label.text = data.VerboseName;
             input.text = data.GetValue<int>().ToString();
             input.onEndEdit.AddListener(newValue => {
-                data.SetValue(int.Parse(newValue));
+                if (int.TryParse(newValue, out var value))
+                    data.SetValue(value);
             });
         }
     }

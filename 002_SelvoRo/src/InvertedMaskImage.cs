@@ -6,13 +6,21 @@ using UnityEngine.UI;
 /// </summary>
 public class InvertedMaskImage : Image
 {
+    private Material baseMaterial, material;
+
     public override Material materialForRendering
     {
         get
         {
-            // A new material is created on every access of this getter.
-            Material material = new Material(base.materialForRendering);
-            material.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
+            // The copy is made again only when the base material changes; the old one is freed.
+            var source = base.materialForRendering;
+            if (material == null || source != baseMaterial)
+            {
+                if (material != null) Destroy(material);
+                baseMaterial = source;
+                material = new Material(source);
+                material.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
+            }
             return material;
         }
     }

@@ -100,7 +100,7 @@ public class ScrollSnapConcrete : MonoBehaviour, IEndDragHandler, IBeginDragHand
         // Drag ended nearest the previous snap: if the nearest snap is not clearly closer (by
         // snapSensetivity) and content lies inside the range, jump to the second nearest so small
         // drags still move a step. Needs at least two positions.
-        if (nearestPosition.y == lastScrollPositionValue.y) {
+        if (nearestPosition.y == lastScrollPositionValue.y && snapPositions.Count > 1) {
             float minDistance = currentScrollDistance.ElementAt(0).Key;
             float nearestDistance = currentScrollDistance.ElementAt(1).Key;
             if (minDistance > nearestDistance / snapSensetivity &&
@@ -114,6 +114,8 @@ public class ScrollSnapConcrete : MonoBehaviour, IEndDragHandler, IBeginDragHand
     }
     
     private void RunScroll(Vector2 nearestPosition, bool isInstant) {
+        // A snap still running would fight the new one over the content position.
+        if (snapCoroutine != null) StopCoroutine(snapCoroutine);
         snapCoroutine = StartCoroutine(SnapRoutine(nearestPosition, isInstant ? 0f : snapTime));
     }
 

@@ -185,7 +185,6 @@ public class Train3DViewScreen : BaseScreen
     {
         // Reset the slider to its docked position before the attached screen is re-attached to it.
         topSlider.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
-        UpdateAll();
         foreach (var item in UIItems)
         {
             // Overlay items appear only when arriving from the main desktop screen; other entry
@@ -197,6 +196,8 @@ public class Train3DViewScreen : BaseScreen
         characteristicsContainer.gameObject.SetActive(Settings.Get<bool>("show3DCharacteristics"));
         backButton.gameObject.SetActive(screensService.GetPreviousScreen() is SelvoRo.UI.Desktop.MainScreenDesktop);
         closeButton.gameObject.SetActive(!(screensService.GetPreviousScreen() is SelvoRo.UI.Desktop.MainScreenDesktop));
+        // After the settings, so that UpdateCharacteristics hides a container with nothing to show.
+        UpdateAll();
 
         // Awaited last so the exhibit is already set by UpdateAll when the info screen attaches.
         attached_screen = await screensService.ShowScreen<TrainInfoScreen>();

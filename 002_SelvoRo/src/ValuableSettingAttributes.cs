@@ -36,10 +36,10 @@ using UnityEngine.Events;
             if (isValueOverrided)
                 throw new Exception($"{Name} value is overrided by command line arguments");
 
-            if (GetValue<object>() == value)
+            var oldValue = GetValue<object>();
+            if (Equals(oldValue, value))
                 return;
 
-            var oldValue = value;
             cachedValue = value;
             hasCachedValue = true;
             PlayerPrefsExt.Set(Type, Name, cachedValue);

@@ -119,10 +119,16 @@ namespace SelvoRo.Tests
                 $"click {Card}/photoTransform/nextButtonTransform", "wait 1");
             Assert.Equal(new[] { "off", "off", "on", "off" },
                 Regex.Matches(kiosk.Show($"{Card}/photoCarousel/Pagination"), @"PageCircle\(Clone\) \[(on|off)\]").Select(m => m.Groups[1].Value));
+            // The next exhibit keeps the page buttons on the photo while it is shown full.
+            kiosk.Run($"click {Card}/ChangeExhibitButtons/nextButton");
+            Assert.Contains("nextButtonTransform", kiosk.Show($"{Card}/photoTransform"));
             kiosk.Run("key Escape", "wait 1");
             card = kiosk.Show(Card);
             Assert.Contains("menuItems", card);
             Assert.DoesNotContain("carouselItems", card);
+            // Back within the fade-out still leaves the menu.
+            kiosk.Run($"click {Card}/photoCarousel", "key Escape", "wait 1");
+            Assert.Contains("menuItems", kiosk.Show(Card));
 
             kiosk.Run("key Escape");
             kiosk.WaitUntil(() => !kiosk.Show("UIRoot").Contains("TrainInfoScreen") && kiosk.Show("UIRoot").Contains("TrainListScreen"));
@@ -131,7 +137,11 @@ namespace SelvoRo.Tests
         [Fact]
         public void TheRightPanelFitsEachExhibitsContentAndNextWrapsAround()
         {
-            using var kiosk = OpenCard(0);
+            // The trolley comes with no photo list and no scan landmark.
+            var data = Kiosk.CopyServerData();
+            var trolley = Path.Combine(data, "api", "ru", "exhibit", "105.json");
+            File.WriteAllText(trolley, File.ReadAllText(trolley).Replace("\"photo\":[{\"id\":1051,\"photo\":\"/img/105/p1.png\",\"photo2000\":\"/img/105/p1_2000.png\",\"description\":null}]", "\"photo\":null"));
+            using var kiosk = OpenCard(0, data);
             var expected = new[]
             {
                 ("Паровоз Эм-721-83", "RightPanelFull"),       // model, blueprints, history, extended
@@ -224,9 +234,12 @@ namespace SelvoRo.Tests
             kiosk.Run($"click {View3D}/nextButton");
             kiosk.WaitShown("steam_em", "SceneTrain3D");
             Assert.Contains("titleText \"Паровоз Эм-721-83\"", kiosk.Show($"{View3D}/topSlider"));
-            kiosk.Run($"click {View3D}/prevButton", "wait 1", $"click {View3D}/prevButton");
+            kiosk.Run("wait 2", $"click {View3D}/prevButton", "wait 1", $"click {View3D}/prevButton");
             kiosk.WaitShown("diesel_te3", "SceneTrain3D");
             kiosk.WaitUntil(() => !kiosk.Show(View3D).Contains("AssetLoadingPanel"));
+            // The numbers count up to this exhibit's values, though 104's count-up was still running.
+            kiosk.Run("wait 2");
+            Assert.Equal(new[] { "100", "254" }, Texts(kiosk.Show($"{View3D}/characteristicsContainer"), "text"));
             kiosk.Run($"click {View3D}/listButton");
             Assert.Equal(3, Cards(kiosk.Show($"{View3D}/exp3DList")).Length);
             kiosk.Run($"click {View3D}/exp3DList/content/TrainInfoItemButton[0]");
@@ -284,7 +297,7 @@ namespace SelvoRo.Tests
         }
 
         /// <summary>The card of the n-th exhibit of the list.</summary>
-        private static Kiosk OpenCard(int n, string serverData = null)
+        internal static Kiosk OpenCard(int n, string serverData = null)
         {
             var kiosk = OpenList(new Kiosk(serverData: serverData));
             kiosk.Run($"click {List}/exhibitsScrollRect/Content/TrainInfoItemButton[{n}]");

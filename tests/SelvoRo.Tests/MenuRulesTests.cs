@@ -22,8 +22,11 @@ namespace SelvoRo.Tests
             var first = Boot();
             using (first)
             {
+                string heard = null;
+                Settings.AddListener("swipeVelocityThreshold", (old, value) => heard = $"{old} -> {value}");
                 first.Run("key LeftControl+LeftShift+S", "wait 0.1", $"type {Rows}/IntSettingItem[0]/input 12", $"click {DlcToggle}");
                 Assert.Equal(12, Settings.Get<int>("swipeVelocityThreshold"));
+                Assert.Equal("7 -> 12", heard);
             }
 
             using var kiosk = Boot(first);
@@ -92,6 +95,35 @@ namespace SelvoRo.Tests
             Assert.Contains("downloadButton", kiosk.Show(Dlc));
             Assert.DoesNotContain("settingsButton", kiosk.Show(Dlc));
             Assert.False(File.Exists(Path.Combine(folder, "run.sh")));
+        }
+
+        [Fact]
+        public void ADroppedDownloadCanBeStartedAgain()
+        {
+            // A server that sends half of the zip and closes the connection.
+            var zip = File.ReadAllBytes(Path.Combine(ContentServer.Server.DefaultDataFolder(), "content", "dlc", "museum-guide.zip"));
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            server.AcceptTcpClientAsync().ContinueWith(t =>
+            {
+                using var client = t.Result;
+                var stream = client.GetStream();
+                stream.ReadAtLeast(new byte[4096], 1, false);
+                stream.Write(System.Text.Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {zip.Length}\r\n\r\n"));
+                stream.Write(zip, 0, zip.Length / 2);
+            });
+            using var kiosk = Boot();
+            kiosk.Run("key LeftControl+LeftShift+S", "wait 0.1", $"click {DlcToggle}", "key LeftControl+LeftShift+S");
+            var dlc = Object.FindObjectOfType<DownloadController>();
+            var link = typeof(DownloadController).GetField("target_link", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dlc);
+            SetField(dlc, "target_link", $"http://127.0.0.1:{((IPEndPoint)server.LocalEndpoint).Port}/dlc.zip");
+
+            kiosk.Run($"click {Dlc}/downloadButton");
+            kiosk.WaitUntil(() => !TourJobsTests.Private<bool>(dlc, "is_downloading"));
+            server.Stop();
+            SetField(dlc, "target_link", link);
+            kiosk.Run($"click {Dlc}/downloadButton");
+            kiosk.WaitShown("settingsButton", Dlc);
         }
 
         [Fact]

@@ -14,18 +14,20 @@ namespace SelvoRo.Tests
     public class TourRulesTests
     {
         [Fact]
-        public void PoisArePlacedUpToTheFirstUnsupportedOneAndArrowsAndPoisTurnByTheNorthAngle()
+        public void PoisAfterAnUnsupportedOneArePlacedAnExhibitWithoutPoisBlocksNoJumpAndArrowsAndPoisTurnByTheNorthAngle()
         {
             var data = Kiosk.CopyServerData();
             var exhibit = Path.Combine(data, "api", "ru", "exhibit", "101.json");
             File.WriteAllText(exhibit, File.ReadAllText(exhibit).Replace("{\"id\":3,", // a video POI (type 5) before the tender
                 "{\"id\":9,\"exhibit_id\":101,\"short_name\":\"Видео\",\"type\":5,\"x360\":1,\"y360\":0,\"z360\":5,\"photo\":[]},{\"id\":3,"));
+            var panoramas = Path.Combine(data, "api", "ru", "panorama.json");
+            File.WriteAllText(panoramas, File.ReadAllText(panoramas).Replace("\"exhibits_buttons\":[],", "\"exhibits_buttons\":[102],")); // 102 has no POIs
 
             using var kiosk = OpenTour(new Kiosk(serverData: data));
             var tour = Container.Resolve<VRTourManager>();
             kiosk.Run("click UIRoot/OutOfMuseumScreen/locationPointsHolder/LocationPointWithExhibit/button");
             kiosk.WaitUntil(() => tour.VrPois.Count > 0 && !tour.isBusy);
-            Assert.Equal(new[] { POIType.MainPoint, (POIType)2 }, tour.VrPois.Select(p => p.PoiType)); // the tender (type 1) is not placed
+            Assert.Equal(new[] { POIType.MainPoint, (POIType)2, (POIType)1 }, tour.VrPois.Select(p => p.PoiType)); // the tender (type 1) too
 
             // p1: north angle 15; the arrow to p2 is at 100 from north, the main POI at (0, -0.5, 6)
             var arrow = GameObject.Find("NavigationPoint p2");
@@ -33,6 +35,11 @@ namespace SelvoRo.Tests
             var main = tour.VrPois.First(p => p.PoiType == POIType.MainPoint).transform.position;
             var expected = Quaternion.Euler(0, -15, 0) * new Vector3(0, -0.5f, 6);
             Assert.True(Vector3.Distance(expected, main) < 1e-3f, $"{main} != {expected}");
+
+            kiosk.Run("tap " + Arrows + "/NavigationPoint p2");
+            kiosk.WaitUntil(() => tour.CurrentPanorama.PanoramaId == "p2" && GameObject.Find("NavigationPoint p3") != null);
+            kiosk.Run("wait 2", "tap " + Arrows + "/NavigationPoint p3");
+            kiosk.WaitUntil(() => tour.CurrentPanorama.PanoramaId == "p3" && !tour.isBusy);
         }
 
         [Fact]

@@ -78,45 +78,52 @@ namespace SelvoRo.Bundles
 
       busyBundles.Add(name);
 
-      if (await NeedUpdate(name))
+      // A failed load frees the name too, so later requests try again instead of waiting forever.
+      try
       {
-        Logger.Log(this, $"Loading or updating bundle: {name}");
-
-        Logger.Log(this, "Loading manifest data");
-        var manifestData = await LoadManifest(name);
-        // This saved manifest is what NeedUpdate compares against the next time.
-        await File.WriteAllTextAsync(Path.Combine(cachePath, name + ".manifest"), manifestData);
-        Logger.Log(this, "Manifest loading done");
-
-        Logger.Log(this, "Loading bundle data");
-        var bundleData = await LoadBundle(name);
-        Logger.Log(this, "Bundle loading done");
-
-        using (var bundleFile = File.Create(Path.Combine(cachePath, name)))
+        if (await NeedUpdate(name))
         {
-          Logger.Log(this, "Saving bundle data to disk");
-          // Copy from the start no matter where the stream was left.
-          bundleData.Seek(0, SeekOrigin.Begin);
-          await bundleData.CopyToAsync(bundleFile);
-          Logger.Log(this, "Bundle data saved");
+          Logger.Log(this, $"Loading or updating bundle: {name}");
+
+          Logger.Log(this, "Loading manifest data");
+          var manifestData = await LoadManifest(name);
+          Logger.Log(this, "Manifest loading done");
+
+          Logger.Log(this, "Loading bundle data");
+          var bundleData = await LoadBundle(name);
+          Logger.Log(this, "Bundle loading done");
+
+          using (var bundleFile = File.Create(Path.Combine(cachePath, name)))
+          {
+            Logger.Log(this, "Saving bundle data to disk");
+            // Copy from the start no matter where the stream was left.
+            bundleData.Seek(0, SeekOrigin.Begin);
+            await bundleData.CopyToAsync(bundleFile);
+            Logger.Log(this, "Bundle data saved");
+          }
+          // This saved manifest is what NeedUpdate compares against the next time, so it is
+          // written only once the bundle it describes is on disk.
+          await File.WriteAllTextAsync(Path.Combine(cachePath, name + ".manifest"), manifestData);
+
+          Logger.Log(this, "Getting bundle data from stream");
+
+          var bundle = await GetBundleFromStream(bundleData);
+          cached.Add(name, bundle);
+          Logger.Log(this, $"Got bundle: {name}");
+          return bundle;
         }
-
-        Logger.Log(this, "Getting bundle data from stream");
-
-        var bundle = await GetBundleFromStream(bundleData);
-        cached.Add(name, bundle);
-        Logger.Log(this, $"Got bundle: {name}");
-        busyBundles.Remove(name);
-        return bundle;
+        else
+        {
+          Logger.Log(this, $"Getting bundle data from disk: {name}");
+          var bundle = await GetBundleFromFile(Path.Combine(cachePath, name));
+          cached.Add(name, bundle);
+          Logger.Log(this, $"Got bundle: {name}");
+          return bundle;
+        }
       }
-      else
+      finally
       {
-        Logger.Log(this, $"Getting bundle data from disk: {name}");
-        var bundle = await GetBundleFromFile(Path.Combine(cachePath, name));
-        cached.Add(name, bundle);
-        Logger.Log(this, $"Got bundle: {name}");
         busyBundles.Remove(name);
-        return bundle;
       }
     }
 

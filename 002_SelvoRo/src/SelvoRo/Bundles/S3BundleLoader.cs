@@ -56,9 +56,9 @@ namespace SelvoRo.Bundles
       {
         Debug.Log(key);
         Debug.Log(e.Message);
+        // A failed request is logged and passed on to the caller.
+        throw;
       }
-      // A failed request is logged and returns null rather than throwing.
-      return null;
     }
 
     protected override async Task<string> LoadManifest(string name)

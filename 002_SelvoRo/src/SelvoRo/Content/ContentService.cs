@@ -362,8 +362,8 @@ namespace SelvoRo.Content
                 if (content != null)
                     caching.AddDataItem(url, content);
 
-                // A failed request gives null content, which deserializes to the default of T.
-                return JsonConvert.DeserializeObject<T>(content);
+                // A failed request gives null content, which gives the default of T.
+                return content == null ? default : JsonConvert.DeserializeObject<T>(content);
             }
 
             public bool HasCachedTexture(string url, bool isInFastCache)
@@ -446,7 +446,7 @@ namespace SelvoRo.Content
 
             public async Task<string> Get(string url, bool ignoreAuth = false)
             {
-                if (!isAuthorized)
+                if (!ignoreAuth && !isAuthorized)
                     await RegisterAndUpdateToken();
 
                 var response = await client.GetAsync(apiUrl + url);

@@ -97,10 +97,9 @@ namespace SelvoRo.Exhibits
 			MainSpecification = GetCharacteristicPairs(exhibitInfo.MainSpecification);
 			ExtendedSpecification = GetCharacteristicPairs(exhibitInfo.ExtendedSpecification);
 			PositionOnMapId = exhibitInfo.PositionOnMapId;
-			// With no explicit scan landmark, the first photo's path is used. If Photos is null
-			// this throws, unlike an empty array.
+			// With no explicit scan landmark, the first photo's path is used, if there is one.
 			ScanLandmark = string.IsNullOrEmpty(exhibitInfo.ScanLandmark)
-				? (exhibitInfo.Photos.Length != 0 ? exhibitInfo.Photos[0].PhotoPath : null)
+				? (exhibitInfo.Photos?.Length > 0 ? exhibitInfo.Photos[0].PhotoPath : null)
 				: exhibitInfo.ScanLandmark;
 			Position2 = exhibitInfo.Position2;
 			

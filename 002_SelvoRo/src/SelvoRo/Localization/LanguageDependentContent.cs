@@ -14,10 +14,12 @@ namespace SelvoRo.Localization
         /// the language.
         /// </summary>
         private bool needLocalise = true;
+        private LocalizationService localizationService;
 
         [Inject]
         private void Construct(LocalizationService localizationService)
         {
+            this.localizationService = localizationService;
             // If the language is still loading, visibility is set by the next LocalizationChanged.
             if (needLocalise && localizationService.LocalizationReady)
             {
@@ -31,6 +33,11 @@ namespace SelvoRo.Localization
         {
             needLocalise = false;
             gameObject.SetActive(newLocalization.Code == this.languageCode);
+        }
+
+        private void OnDestroy()
+        {
+            localizationService?.LocalizationChanged.RemoveListener(Init);
         }
     }
 }

@@ -61,6 +61,8 @@ namespace SelvoRo.Localization
             LocalizationReady = false;
             currentLocalization = value;
             await ParseCurrent();
+            // A later switch owns the texts and the event.
+            if (currentLocalization != value) return;
             // Listeners run while LocalizationReady is still false.
             LocalizationChanged.Invoke(currentLocalization);
             Logger.Log(this, "Localization changed to " + CurrentLocalization.Code);
@@ -69,8 +71,11 @@ namespace SelvoRo.Localization
 
         private async Task ParseCurrent()
         {
-            // Replaces the whole table, so texts from the previous language never remain.
-            textsNodes = await localStorage.LoadLocalization(CurrentLocalization.Code);
+            // Replaces the whole table, so texts from the previous language never remain; a table
+            // that arrives after a later switch is dropped.
+            var localization = CurrentLocalization;
+            var texts = await localStorage.LoadLocalization(localization.Code);
+            if (localization == CurrentLocalization) textsNodes = texts;
         }
     }
 }

@@ -80,5 +80,10 @@ namespace SelvoRo.Localization
             // FormatException.
             textComponent.text = string.Format(text, args);
         }
+
+        private void OnDestroy()
+        {
+            _localizationService?.LocalizationChanged.RemoveListener(InitText);
+        }
     }
 }

@@ -66,7 +66,8 @@ namespace SelvoRo.Maps
 				{
 					item.AddSelfToMapsService();
 				}
-				objects = mapObjects[type];
+				if (!mapObjects.TryGetValue(type, out objects))
+					return null;
 			}
 
 			return objects.Find(x => x.MapInfo.Id == id);
@@ -112,7 +113,7 @@ namespace SelvoRo.Maps
 			OnMapObjectSelected.Invoke(selectedObject);
 			CurrentMapObject = selectedObject;
 			OnPathClear.Invoke();
-			GetObject(mapInfo.Id, mapInfo.Type).Select(mapInfo.Id, mapInfo.Type, active: true);
+			GetObject(mapInfo.Id, mapInfo.Type)?.Select(mapInfo.Id, mapInfo.Type, active: true);
 		}
 
 		public void ShowMap(LocationRegion region)

@@ -36,6 +36,8 @@ namespace SelvoRo.UI {
 		/// </summary>
 		/// <param name="ch">Characteristic pair struct, holds both title and text info</param>
 		public void UpdateFromData (CharacteristicPair ch) {
+			// A running count-up would keep writing the old number, so new data restarts it.
+			ResetAnimation();
 			title.text = ch.Characteristic;
 			text.text = ch.Value;
 

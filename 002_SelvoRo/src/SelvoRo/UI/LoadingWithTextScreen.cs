@@ -91,7 +91,7 @@ namespace SelvoRo.UI
             ResetUI();
             currentSubscription?.Dispose();
             // Hide result is not awaited; BaseScreen deactivates the object synchronously.
-            base.Hide();
+            Hide();
         }
         
 

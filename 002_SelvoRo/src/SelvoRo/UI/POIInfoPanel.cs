@@ -73,8 +73,8 @@ namespace SelvoRo.UI
                 
                 descriptionText2.gameObject.SetActive(false);
 
-                // A new listener is added on every open with photos; earlier ones are not removed
-                // here.
+                // One listener at a time: the one from an earlier open is replaced.
+                photoCarousel.OnShowItem.RemoveAllListeners();
                 photoCarousel.OnShowItem.AddListener(index =>
                 {
                     UpdatePhotoDescription(index);

@@ -104,11 +104,10 @@ namespace SelvoRo.UI
         public async Task GoToPreviousScreen()
         {
             if (currentScreen == null) return;
-            if (history.Count == 0) return;
+            if (history.All(x => x == currentScreen)) return;
             await Overlay.FadeIn();
 
-            // The last history entry that is not the current screen becomes the target; Last
-            // throws if no such entry exists.
+            // The last history entry that is not the current screen becomes the target.
             var previous = history.ToList().Last(x => x != currentScreen);
             // Only the newest entry is removed, which is the current screen when it was reached
             // via GoTo.
@@ -125,7 +124,7 @@ namespace SelvoRo.UI
         {
             if (currentScreen == null) return null;
 
-            var previous = history.ToList().Last(x => x != currentScreen);
+            var previous = history.ToList().LastOrDefault(x => x != currentScreen);
 
             return previous;
         }

@@ -82,6 +82,8 @@ namespace SelvoRo.UI
             ShowLoading();
 
             var texture = await contentService.GetTexture(imagePath);
+            // Free during the load leaves the item empty.
+            if (LoadingState == LoadingState.Unloaded) return;
             HandleLoadedSprite(texture);
         }
 
@@ -207,7 +209,7 @@ namespace SelvoRo.UI
             zoom_tweener = image.transform.DOScale(scale, 0.5f).SetEase(Ease.InOutSine);
             
 
-            while (!zoom_tweener.IsActive() && zoom_tweener.IsPlaying())
+            while (zoom_tweener.IsActive() && zoom_tweener.IsPlaying())
             {
                 await Task.Delay(10);
             }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DG.Tweening;
 using JetBrains.Annotations;
 using SelvoRo.Common;
@@ -43,10 +44,13 @@ namespace SelvoRo.UI
                 Destroy(view.gameObject);
             }
 
-            foreach (var spec in exhibitsService.CurrentExhibit.MainSpecification)
+            foreach (var spec in exhibitsService.CurrentExhibit.MainSpecification ?? new List<CharacteristicPair>())
             {
                 prefabFactory.Create(characteristicsPrefab, content, spec);
             }
+
+            // An exhibit without extended rows gets the 60-unit gap too.
+            content.GetComponent<GridLayoutGroup>().spacing = new Vector2(40, 60);
 
             if (exhibitsService.CurrentExhibit.ExtendedSpecification != null)
             {

@@ -24,8 +24,8 @@ namespace SelvoRo.UI
 		public ExhibitInfoShort Item { get; set; }
 
 		/// <summary>
-		/// Async void: the texture may arrive after the button is reused, so the null check on img
-		/// guards against a destroyed object.
+		/// Async void: the texture may arrive after the button is destroyed or reused for another
+		/// item, so it is applied only to a live img still showing this item.
 		/// </summary>
 		private async void UpdateInfo(ExhibitInfoShort item)
 		{
@@ -37,7 +37,7 @@ namespace SelvoRo.UI
 
 			var texture = await contentService.GetTexture(item.Icon);
 
-			if (img && texture)
+			if (img && texture && Item == item)
 			{
 				img.color = Color.white;
 				img.texture = texture;

@@ -222,10 +222,10 @@ namespace SelvoRo.UI
             }
 
 
-            if (isRightPanelHided)
+            if (isRightPanelHided || menu_is_shown == false)
             {
-                // With no right panel the next button sits on the photo's right edge; otherwise it
-                // sits on the right panel's left edge.
+                // With no right panel, or in the full-photo view, the next button sits on the
+                // photo's right edge; otherwise it sits on the right panel's left edge.
                 nextButtonTransform.SetParent(photoTransform);
                 nextButtonTransform.anchorMax = nextButtonTransform.anchorMin = new Vector2(1, 0.5f);
             }
@@ -462,8 +462,10 @@ namespace SelvoRo.UI
             };
             tween.onComplete += () =>
             {
-                foreach (var i in menuItems)
-                    i.gameObject.SetActive(false);
+                // A ShowMenuItems call during the fade keeps the menu items.
+                if (menu_is_shown == false)
+                    foreach (var i in menuItems)
+                        i.gameObject.SetActive(false);
                 tween.Kill();
             };
 
@@ -516,8 +518,9 @@ namespace SelvoRo.UI
             };
             tween.onComplete += () =>
             {
-                foreach (var i in carouselItems)
-                    i.gameObject.SetActive(false);
+                if (menu_is_shown)
+                    foreach (var i in carouselItems)
+                        i.gameObject.SetActive(false);
             };
         }
 

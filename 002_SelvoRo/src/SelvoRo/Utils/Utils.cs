@@ -106,15 +106,13 @@ namespace SelvoRo.Utils {
 		/// <returns>Structured url query</returns>
 		public static System.Collections.Specialized.NameValueCollection ParseUrlQuery (this string sourceString, string separator = "&amp;") {
 			var nameValueCollection = new System.Collections.Specialized.NameValueCollection();
-			// StringSplitOptions.None keeps empty entries, so a trailing separator yields an empty
-			// item.
-			foreach ( var item in sourceString.Split( new string[] { separator }, StringSplitOptions.None ) ) {
-				// Each item must contain '='; an item without it leaves only one element and
-				// indexing [1] throws IndexOutOfRangeException.
+			// Empty entries, as from an empty query or a trailing separator, are skipped.
+			foreach ( var item in sourceString.Split( new string[] { separator }, StringSplitOptions.RemoveEmptyEntries ) ) {
+				// An item without '=' is a name with an empty value.
 				var splittedValue = item.Split( '=' );
 				// NameValueCollection.Add appends on duplicate keys, so repeated names keep all
 				// values joined under one key.
-				nameValueCollection.Add( splittedValue[0], splittedValue[1] );
+				nameValueCollection.Add( splittedValue[0], splittedValue.Length > 1 ? splittedValue[1] : "" );
 			}
 
 			return nameValueCollection;
@@ -434,10 +432,9 @@ namespace SelvoRo.Utils {
 			// Layout is forced first so normalized positions refer to the final content size.
 			UpdateContent( scrollRect.content );
 			if ( isSmoothly ) {
-				// The smooth and instant branches target opposite normalized corners.
-				scrollRect.DONormalizedPos( new Vector2( 0f, 0f ), duration );
+				scrollRect.DONormalizedPos( new Vector2( 0f, 1f ), duration );
 			} else {
-				scrollRect.normalizedPosition = new Vector2( 1, 1 );
+				scrollRect.normalizedPosition = new Vector2( 0, 1 );
 			}
 		}
 		
@@ -450,9 +447,9 @@ namespace SelvoRo.Utils {
 		public static void ScrollListToEnd (ScrollRect scrollRect, bool isSmoothly = false, float duration = 1f) {
 			UpdateContent( scrollRect.content );
 			if ( isSmoothly ) {
-				scrollRect.DONormalizedPos( new Vector2( 1f, 1f ), duration );
+				scrollRect.DONormalizedPos( new Vector2( 1f, 0f ), duration );
 			} else {
-				scrollRect.normalizedPosition = new Vector2( 0, 0 );
+				scrollRect.normalizedPosition = new Vector2( 1, 0 );
 			}
 		}
 		
@@ -466,13 +463,14 @@ namespace SelvoRo.Utils {
 		public static void ScrollListToSpecificElement (ScrollRect scrollRect, RectTransform element,
 			bool isSmoothly = false, float duration = 1f) {
 			UpdateContent( scrollRect.content );
-			// Offset of the content origin relative to the element in scroll view local space,
-			// assigned directly as a normalized position in the instant branch.
-			var normalizedPos = (Vector2)scrollRect.transform.InverseTransformPoint( scrollRect.content.position )
-			                    - (Vector2)scrollRect.transform.InverseTransformPoint( element.position );
+			// The element's centre in the content's rect, less half the viewport, over the content's
+			// scrollable size: 0..1 on each axis puts the element in the middle of the view.
+			var viewportSize = ( scrollRect.viewport != null ? scrollRect.viewport : (RectTransform)scrollRect.transform ).rect.size;
+			var elementPos = (Vector2)scrollRect.content.InverseTransformPoint( element.TransformPoint( element.rect.center ) ) - scrollRect.content.rect.min;
+			var normalizedPos = ( elementPos - viewportSize / 2 ) / ( scrollRect.content.rect.size - viewportSize );
 			
 			if ( isSmoothly ) {
-				scrollRect.DONormalizedPos( -normalizedPos.normalized, duration );
+				scrollRect.DONormalizedPos( normalizedPos, duration );
 			} else {
 				scrollRect.normalizedPosition = normalizedPos;
 			}
@@ -587,9 +585,10 @@ namespace SelvoRo.Utils {
 			newScreenShoot.Apply();
 
 			RenderTexture.active = previousForActive;
-			// The camera is returned to rendering to the screen; the RenderTexture created here is
-			// not released.
+			// The camera is returned to rendering to the screen, and the RenderTexture created here
+			// is freed.
 			camera.targetTexture = null;
+			UnityEngine.Object.Destroy( renderTexture );
  
 			return newScreenShoot;
 		}

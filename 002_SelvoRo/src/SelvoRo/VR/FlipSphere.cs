@@ -100,19 +100,20 @@ namespace SelvoRo.VR {
                 currentTexture1.texture = await contentService.GetTexture(currentTexture1.unit.Photo8K, false);
 
                 // The texture field is replaced before this check, so only the material binding
-                // and quality flag depend on the panorama still being the same one.
-                if (currentTexture1.unit.PanoramaId == startTextureId1)
+                // and quality flag depend on the panorama still being the same one (and on no
+                // Reset meanwhile).
+                if (currentTexture1?.unit.PanoramaId == startTextureId1)
                 {
                     currentTexture1.quality = TextureQuality.Texture8K;
                     material.SetTexture(firstPanoramaTextureId, currentTexture1.texture);
                 }
             }
 
-            if (currentTexture2.quality == TextureQuality.Texture2K)
+            if (currentTexture2?.quality == TextureQuality.Texture2K)
             {
                 currentTexture2.texture = await contentService.GetTexture(currentTexture2.unit.Photo8K, false);
 
-                if (currentTexture2.unit.PanoramaId == startTextureId2)
+                if (currentTexture2?.unit.PanoramaId == startTextureId2)
                 {
                     currentTexture2.quality = TextureQuality.Texture8K;
                     material.SetTexture(secondPanoramaTextureId, currentTexture2.texture);
@@ -131,8 +132,8 @@ namespace SelvoRo.VR {
 
         private void OnDisable()
         {
-            // Throws if no cross-fade has ever started, because tween is still null.
-            tween.Complete();
+            // Nothing to complete if no cross-fade has ever started.
+            tween?.Complete();
         }
     }
 }

@@ -82,7 +82,6 @@ namespace SelvoRo.VR
 
                         pointLocationsList.Add(positionMap);
                     }
-                    point.Init(linesFactory, pointLocationsList);
                     bool hasExhibit = panoramaTemp.ExhibitIDs.Length != 0;
                     point.Init(linesFactory, pointLocationsList, hasExhibit);
                 }

@@ -140,9 +140,12 @@ namespace SelvoRo.VR
                     }                 
                 }
 
-                // First throws when no main point was placed, for example when the exhibit is
-                // unknown or its POIs were skipped.
-                var angle =  Quaternion.LookRotation((VrPois.First(p=>p.PoiType == POIType.MainPoint) as InfoPointObjectMain).transform.position - vrCamera.transform.position, Vector3.up).eulerAngles;
+                // With no main point placed, for example when the exhibit is unknown or has
+                // none, the camera is not turned.
+                var mainPoint = VrPois.FirstOrDefault(p=>p != null && p.PoiType == POIType.MainPoint) as InfoPointObjectMain;
+                if (mainPoint == null)
+                    return null;
+                var angle =  Quaternion.LookRotation(mainPoint.transform.position - vrCamera.transform.position, Vector3.up).eulerAngles;
 
               return vrCamera.SetCameraAngleSmoothTween(angle, 0.6f);
             }
@@ -301,10 +304,10 @@ namespace SelvoRo.VR
            
             foreach (var info in current_exhibit.POIInfos)
             {  
-                // An unsupported POI ends placement for every POI after it, not just that one.
+                // An unsupported POI is skipped; the POIs after it are still placed.
                 if(!info.X360.HasValue || info.IsVideoPoint() || info.IsArScenarioPoi() || info.IsAdPoint() || info.IsModelPoint())
                 {
-                    return;
+                    continue;
                 }
 
                 InfoPointObjectBase poi;
@@ -323,9 +326,9 @@ namespace SelvoRo.VR
                 }
                 else
                 {
-                    // Outside standalone mode, a main POI (Type 4) also ends placement.
+                    // Outside standalone mode, a main POI (Type 4) is skipped too.
                     if (info.Type == 4)
-                        return;
+                        continue;
                     poi = infoPointUsualFactory.Create();
                 }
                 VrPois.Add(poi);
@@ -463,7 +466,8 @@ namespace SelvoRo.VR
         public void ShowActivePois()
         {
 
-            foreach (var poi in VrPois.Select(p => p.gameObject))
+            // Destroyed POIs are skipped, as in HideActivePois.
+            foreach (var poi in VrPois.Where(p=>p != null).Select(p => p.gameObject))
             {
                 poi.SetActive(true);
             }
@@ -471,7 +475,7 @@ namespace SelvoRo.VR
 
         public void HideActivePois()
         {
-                // Destroyed POIs are skipped here. ShowActivePois has no such check.
+                // Destroyed POIs are skipped.
                 foreach (var poi in VrPois.Where(p=>p != null).Select(p => p.gameObject))
                 {
                     poi.SetActive(false);

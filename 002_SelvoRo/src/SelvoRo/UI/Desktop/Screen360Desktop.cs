@@ -217,6 +217,9 @@ namespace SelvoRo.UI.Desktop
 		{
 			vrCameraController.enabled = !is_touch_over_ui;
 			var inRect = ScreenToRectPos(pointerPosition);
+			// A pointer outside the map would be clamped to its edge, so it taps nothing.
+			if (!mapTexture.GetComponent<RectTransform>().rect.Contains(inRect))
+				return;
 			var normalized = Rect.PointToNormalized(mapTexture.GetComponent<RectTransform>().rect, inRect);
 			float x = RENDER_TEXTURE_WIDTH * normalized.x;
 			float y = RENDER_TEXTURE_HIGTH * normalized.y;
