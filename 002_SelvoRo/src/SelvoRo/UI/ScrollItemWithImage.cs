@@ -92,6 +92,14 @@ namespace SelvoRo.UI
             if (LoadingState == LoadingState.Unloaded)
                 return;
 
+            // The sprite, and with IsNeedResize its resized texture, were made for this item by
+            // HandleLoadedSprite; the loaded texture itself stays shared in ContentService's cache.
+            if (LoadingState == LoadingState.Loaded)
+            {
+                if (IsNeedResize) Destroy(image.sprite.texture);
+                Destroy(image.sprite);
+            }
+
             LoadingState = LoadingState.Unloaded;
             imageDownloadDisposable?.Dispose();
             currentTextureResource?.Dispose();
