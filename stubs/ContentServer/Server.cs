@@ -104,7 +104,7 @@ namespace ContentServer
             return Send(response, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
         }
 
-        /// <summary>POST first_signin issues a token; any other request but version needs it and answers the JSON file at its path.</summary>
+        /// <summary>POST first_signin issues a token; any other request needs it and answers the JSON file at its path.</summary>
         private int Api(HttpListenerRequest request, HttpListenerResponse response, string folder, string rest)
         {
             if (request.HttpMethod == "POST" && rest == "first_signin")
@@ -122,7 +122,7 @@ namespace ContentServer
             }
 
             var auth = request.Headers["Authorization"];
-            if (rest != "version" && (auth == null || !auth.StartsWith("Bearer ") || !tokens.ContainsKey(auth.Substring(7).Trim())))
+            if (auth == null || !auth.StartsWith("Bearer ") || !tokens.ContainsKey(auth.Substring(7).Trim()))
                 return Send(response, 401, "application/json", Json(new { error = "unauthorized" }));
             if (request.HttpMethod != "GET")
                 return Send(response, 405, "application/json", Json(new { error = "method not allowed" }));

@@ -446,7 +446,7 @@ namespace SelvoRo.Content
 
             public async Task<string> Get(string url, bool ignoreAuth = false)
             {
-                if (!ignoreAuth && !isAuthorized)
+                if (!isAuthorized)
                     await RegisterAndUpdateToken();
 
                 var response = await client.GetAsync(apiUrl + url);
