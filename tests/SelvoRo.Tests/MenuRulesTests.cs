@@ -115,7 +115,7 @@ namespace SelvoRo.Tests
             using var kiosk = Boot();
             kiosk.Run("key LeftControl+LeftShift+S", "wait 0.1", $"click {DlcToggle}", "key LeftControl+LeftShift+S");
             var dlc = Object.FindObjectOfType<DownloadController>();
-            var link = typeof(DownloadController).GetField("target_link", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dlc);
+            var link = TourJobsTests.Private<string>(dlc, "target_link");
             SetField(dlc, "target_link", $"http://127.0.0.1:{((IPEndPoint)server.LocalEndpoint).Port}/dlc.zip");
 
             kiosk.Run($"click {Dlc}/downloadButton");
