@@ -201,7 +201,7 @@ function addSymbolToActiveInput( s )
                 string cachePath = args["-cachePath"];
                 // Must run before InitializeWebView creates the environment, because the user data
                 // folder is read when the environment is created.
-                System.Environment.SetEnvironmentVariable("WEBVIEW2_USER_DATA_FOLDER", cachePath);
+                Environment.SetEnvironmentVariable("WEBVIEW2_USER_DATA_FOLDER", cachePath);
             }
             keyboardRu.Visibility = Visibility.Collapsed;
             keyboardEn.Visibility = Visibility.Collapsed;
@@ -258,14 +258,13 @@ function addSymbolToActiveInput( s )
             // deeper layout would leave keys without a click handler.
             foreach( KeyboardKeyButton keyboardKeyButton in FindControls( this, typeof(KeyboardKeyButton), 6 ) )
             {
-                var kk = keyboardKeyButton;
                 // The key is read once, when the handler is attached, so changing Key or
                 // OverrideKey later does not change what the button sends.
-                string targetKey = kk.ActualKey;
+                string targetKey = keyboardKeyButton.ActualKey;
 
                 // Only direct panel children are searched, so this finds the Button inside the
                 // key's Grid. First() throws if the template no longer has one.
-                var button = (Button)FindControls( kk, typeof(Button), 2 ).Cast<Button>().First();
+                var button = FindControls( keyboardKeyButton, typeof(Button), 2 ).Cast<Button>().First();
 
                 button.Click += ( sender, ev ) => 
                 {
