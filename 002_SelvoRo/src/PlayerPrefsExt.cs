@@ -18,17 +18,17 @@ using System;
         {
             if(typeof(T) == typeof(float))
             {
-                UnityEngine.PlayerPrefs.SetFloat(key, (float)Convert.ToSingle(value));
+                UnityEngine.PlayerPrefs.SetFloat(key, Convert.ToSingle(value));
                 return;
             }
             if(typeof(T) == typeof(int))
             {
-                UnityEngine.PlayerPrefs.SetInt(key, (int)Convert.ToInt32(value));
+                UnityEngine.PlayerPrefs.SetInt(key, Convert.ToInt32(value));
                 return;
             }
             if(typeof(T) == typeof(string))
             {
-                UnityEngine.PlayerPrefs.SetString(key, (string)value.ToString());
+                UnityEngine.PlayerPrefs.SetString(key, value.ToString());
                 return;
             }
 

@@ -74,8 +74,7 @@ namespace SelvoRo.Common
         {
             var localStorageResult = await LoadFromPersistent<T>(filename);
             // A file in persistent storage overrides the one shipped in StreamingAssets.
-            var result = localStorageResult != null ? localStorageResult : await LoadFromStreaming<T>(filename);
-            return result;
+            return localStorageResult != null ? localStorageResult : await LoadFromStreaming<T>(filename);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using SelvoRo.Common;
+using SelvoRo.VR;
 using UnityEngine;
 
 namespace SelvoRo.Excursions
@@ -51,12 +52,12 @@ namespace SelvoRo.Excursions
 		public static bool IsShowPhotos(this ExhibitPOIInfo exhibitPoiInfo)
 		{
 			// Photos are shown only for type 2 points that actually have at least one photo.
-			return exhibitPoiInfo.Type == 2 && exhibitPoiInfo.Photos != null && exhibitPoiInfo.Photos.Length > 0;
+			return exhibitPoiInfo.Type == (int)POIType.Photo && exhibitPoiInfo.Photos != null && exhibitPoiInfo.Photos.Length > 0;
 		}
 		
 		public static bool IsArScenarioPoi(this ExhibitPOIInfo exhibitPoiInfo)
 		{
-			return exhibitPoiInfo.Type == 3;
+			return exhibitPoiInfo.Type == (int)POIType.Arscenario;
 		}
 
 		public static bool IsContentPoi(this ExhibitPOIInfo exhibitPoiInfo)
@@ -68,7 +69,7 @@ namespace SelvoRo.Excursions
 
 		public static bool IsMainPoint(this ExhibitPOIInfo exhibitPoiInfo)
 		{
-			return exhibitPoiInfo.Type == 4;
+			return exhibitPoiInfo.Type == (int)POIType.MainPoint;
 		}
 
 		public static bool IsVideoPoint(this ExhibitPOIInfo exhibitPoiInfo)

@@ -41,8 +41,7 @@ namespace SelvoRo.Exhibits
 		{
 			get
 			{
-				PhotoInfo[] photos = HistoricalPhotosInfos;
-				return photos != null && photos.Length > 0;
+				return HistoricalPhotosInfos != null && HistoricalPhotosInfos.Length > 0;
 			}
 		}
 
@@ -50,8 +49,7 @@ namespace SelvoRo.Exhibits
 		{
 			get
 			{
-				PhotoInfo[] photos = BlueprintsInfos;
-				return photos != null && photos.Length > 0;
+				return BlueprintsInfos != null && BlueprintsInfos.Length > 0;
 			}
 		}
 
@@ -64,8 +62,7 @@ namespace SelvoRo.Exhibits
 		{
 			get
 			{
-				List<CharacteristicPair> list = ExtendedSpecification;
-				return (list != null) && (list.Count > 0);
+				return (ExtendedSpecification != null) && (ExtendedSpecification.Count > 0);
 			}
 		}
 

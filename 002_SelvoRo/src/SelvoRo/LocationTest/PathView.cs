@@ -170,8 +170,7 @@ namespace SelvoRo.LocationTest
         private Vector3 UnityToARSpace(Transform arspace, Matrix4x4 arspaceOffset, Vector3 pos)
         {
             pos = arspaceOffset.inverse.MultiplyPoint(pos);
-            Matrix4x4 mat = arspace.localToWorldMatrix;
-            pos = mat.MultiplyPoint(pos);
+            pos = arspace.localToWorldMatrix.MultiplyPoint(pos);
             return pos;
         }
     }

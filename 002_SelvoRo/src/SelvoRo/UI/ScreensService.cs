@@ -124,9 +124,7 @@ namespace SelvoRo.UI
         {
             if (currentScreen == null) return null;
 
-            var previous = history.ToList().LastOrDefault(x => x != currentScreen);
-
-            return previous;
+            return history.ToList().LastOrDefault(x => x != currentScreen);
         }
 
         public BaseScreen GetCurrentScreen()

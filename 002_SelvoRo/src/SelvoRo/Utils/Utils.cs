@@ -338,8 +338,7 @@ namespace SelvoRo.Utils {
 
 			var n = ( sectionPoint0 - sectionPoint1 ).normalized;
 			// Projection onto the segment direction measured from sectionPoint1.
-			var x = sectionPoint1 + n  * Vector2.Dot( n, point - sectionPoint1 );
-			return x;
+			return sectionPoint1 + n  * Vector2.Dot( n, point - sectionPoint1 );
 		}
 
 		/// <summary>

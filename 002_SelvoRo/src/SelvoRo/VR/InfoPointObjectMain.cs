@@ -166,10 +166,8 @@ namespace SelvoRo.VR {
         }
 
         private void SubscribeButtons(Button btn) {
-            var tempBtn = btn;
-
             // Toggle point between active and usual state
-            tempBtn.onClick.AddListener(() => {
+            btn.onClick.AddListener(() => {
                 if (!isInteractable)
                     return;
 

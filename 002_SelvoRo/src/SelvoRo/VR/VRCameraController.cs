@@ -141,10 +141,9 @@ namespace SelvoRo.VR
 
                     if (!UnityUtils.IsPointerOnUI(pointerPosition) && Input.touchCount > 1)
                     {
-                        var firstFingerPoistion = pointerPosition;
                         var secondFingerPosition = Input.touches[1].position;
 
-                        currentFingersDistance = Vector2.Distance(firstFingerPoistion, secondFingerPosition);
+                        currentFingersDistance = Vector2.Distance(pointerPosition, secondFingerPosition);
 
                         // A zero distance marks the first frame of a pinch; skipping it avoids a
                         // jump in FOV that is measured from a stale distance.

@@ -119,7 +119,7 @@ namespace SelvoRo.VR
 
             // The heading comes from the map positions of the two panoramas, and 135 is added to
             // it. This needs currentPanorama to be set.
-            var direction = Quaternion.LookRotation(Vector3.ProjectOnPlane(targetUnit.PositionOnMap - currentPanorama.PositionOnMap, Vector3.up), Vector3.up).eulerAngles; ;
+            var direction = Quaternion.LookRotation(Vector3.ProjectOnPlane(targetUnit.PositionOnMap - currentPanorama.PositionOnMap, Vector3.up), Vector3.up).eulerAngles;
 
             await SetPanorama(targetUnit, direction.y + 135, duration: 1);
 
@@ -314,7 +314,7 @@ namespace SelvoRo.VR
 
                 if (standaloneMode)
                 {
-                    if (info.Type == 4)
+                    if (info.IsMainPoint())
                     {
                         poi = infoPointMainFactory.Create();
                     }
@@ -327,7 +327,7 @@ namespace SelvoRo.VR
                 else
                 {
                     // Outside standalone mode, a main POI (Type 4) is skipped too.
-                    if (info.Type == 4)
+                    if (info.IsMainPoint())
                         continue;
                     poi = infoPointUsualFactory.Create();
                 }

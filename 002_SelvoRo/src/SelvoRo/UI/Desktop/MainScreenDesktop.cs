@@ -69,13 +69,11 @@ namespace SelvoRo.UI.Desktop
 			string enOverrideUrlParameter = "--overrideEnArchiveDocsUrl";
 			if (localizationService.CurrentLocalization.Code == "ru" && Arguments.Data.ContainsKey(ruOverrideUrlParameter))
 			{
-				string ruOverrideUrl = Arguments.Data[ruOverrideUrlParameter];
-				return ruOverrideUrl;
+				return Arguments.Data[ruOverrideUrlParameter];
 			}
 			else if (localizationService.CurrentLocalization.Code == "en" && Arguments.Data.ContainsKey(enOverrideUrlParameter)) 
 			{
-				string overridenUrl = Arguments.Data[enOverrideUrlParameter];
-				return overridenUrl;
+				return Arguments.Data[enOverrideUrlParameter];
 			}
 			
 			return localizationService.CurrentLocalization.Code == "ru"

@@ -205,7 +205,7 @@ namespace SelvoRo.UI.Desktop
 			}
 			else if (Input.GetMouseButtonDown(0))
 			{
-				last_pointer_down_position = (Vector3)Input.mousePosition;
+				last_pointer_down_position = Input.mousePosition;
 			}
 		}
 

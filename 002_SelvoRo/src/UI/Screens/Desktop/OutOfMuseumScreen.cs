@@ -371,7 +371,7 @@ namespace Src.UI.Screens.Desktop
 
             // Atan of dy/dx gives the angle in degrees plus 90, turning the rectangle to match.
             // For example (3,3) gives 45 + 90 = 135.
-            float ang = 180 * Mathf.Atan(direction.y / direction.x) / (float)Mathf.PI + 90;
+            float ang = 180 * Mathf.Atan(direction.y / direction.x) / Mathf.PI + 90;
 
             // Equal endpoints give 0/0 = NaN; then the line keeps zero rotation and zero length.
             if (!float.IsNaN(ang))
