@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// </summary>
 public class InvertedMaskImage : Image
 {
-    private Material baseMaterial, material;
+    private Material baseMaterial, invertedMaterial;
 
     public override Material materialForRendering
     {
@@ -14,14 +14,14 @@ public class InvertedMaskImage : Image
         {
             // The copy is made again only when the base material changes; the old one is freed.
             var source = base.materialForRendering;
-            if (material == null || source != baseMaterial)
+            if (invertedMaterial == null || source != baseMaterial)
             {
-                if (material != null) Destroy(material);
+                if (invertedMaterial != null) Destroy(invertedMaterial);
                 baseMaterial = source;
-                material = new Material(source);
-                material.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
+                invertedMaterial = new Material(source);
+                invertedMaterial.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual);
             }
-            return material;
+            return invertedMaterial;
         }
     }
 }

@@ -102,11 +102,11 @@ public class ScrollSnapConcrete : MonoBehaviour, IEndDragHandler, IBeginDragHand
         // drags still move a step. Needs at least two positions.
         if (nearestPosition.y == lastScrollPositionValue.y && snapPositions.Count > 1) {
             float minDistance = currentScrollDistance.ElementAt(0).Key;
-            float nearestDistance = currentScrollDistance.ElementAt(1).Key;
-            if (minDistance > nearestDistance / snapSensetivity &&
+            float secondNearestDistance = currentScrollDistance.ElementAt(1).Key;
+            if (minDistance > secondNearestDistance / snapSensetivity &&
                 scroll.content.anchoredPosition.y > snapPositions[0].y && 
                 scroll.content.anchoredPosition.y < snapPositions[snapPositions.Count-1].y) {
-                nearestPosition = currentScrollDistance.GetSafe(nearestDistance, Vector2.zero);
+                nearestPosition = currentScrollDistance.GetSafe(secondNearestDistance, Vector2.zero);
             }
         }
 

@@ -104,7 +104,7 @@ public class SettingsInitializer : MonoBehaviour
     /// Counts texture downloads still in flight; the loops in UpdateTexturesCache poll it until it
     /// returns to zero.
     /// </summary>
-    int isFinishedCounter;
+    int pendingTextureCount;
 
     /// <summary>
     /// Fire-and-forget so that one exhibit's downloads run in parallel. Textures already cached are
@@ -113,16 +113,16 @@ public class SettingsInitializer : MonoBehaviour
     async void LoadTexture(string path)
     {
 	    if (contentService.HasCachedTexture(path, false)) return;
-	    isFinishedCounter++;
+	    pendingTextureCount++;
 	    await contentService.GetTexture(path, true);
-	    isFinishedCounter--;
+	    pendingTextureCount--;
     }
 
     async Task UpdateTexturesCache()
     {
 	    var infos = exhibitsService.ShortExhibits.ToArray();
 	    // Reset so a count left over from an earlier run cannot keep the wait loops spinning.
-	    isFinishedCounter = 0;
+	    pendingTextureCount = 0;
 	    var j = 1;
 	    Overlay.SetInfoText("Загрузка текстур экспонатов: подождите");
 	    foreach (var info in infos)
@@ -159,13 +159,13 @@ public class SettingsInitializer : MonoBehaviour
 		    
 		    if (exhibit.POIInfos != null)
 		    {
-			    foreach (var photoInfo in exhibit.POIInfos)
+			    foreach (var poiInfo in exhibit.POIInfos)
 			    {
-				    if (photoInfo.Photos != null)
+				    if (poiInfo.Photos != null)
 				    {
-					    foreach (var poiInfo in photoInfo.Photos)
+					    foreach (var photoInfo in poiInfo.Photos)
 					    {
-						    LoadTexture(poiInfo.PhotoPath);
+						    LoadTexture(photoInfo.PhotoPath);
 					    }
 				    }
 			    }
@@ -173,7 +173,7 @@ public class SettingsInitializer : MonoBehaviour
             
 		    // Waits for every texture of this exhibit before reporting progress, so the "j/total"
 		    // text counts finished exhibits. With 40 exhibits it moves from 1/40 to 40/40.
-		    while (isFinishedCounter != 0)
+		    while (pendingTextureCount != 0)
 		    {
 			    await Task.Delay(10);
 		    }
@@ -192,7 +192,7 @@ public class SettingsInitializer : MonoBehaviour
 		    LoadTexture(vrUnit.Photo2K);
 		    LoadTexture(vrUnit.Photo8K);
 		        
-		    while (isFinishedCounter != 0)
+		    while (pendingTextureCount != 0)
 		    {
 			    await Task.Delay(10);
 		    }

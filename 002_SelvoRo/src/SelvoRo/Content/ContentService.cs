@@ -225,14 +225,14 @@ namespace SelvoRo.Content
             /// </summary>
             public bool HasCachedTexture(string path, bool isInFastCache)
             {
-                var texture = textureData.FirstOrDefault(d => d.path == path);
-                if (texture == null)
+                var item = textureData.FirstOrDefault(d => d.path == path);
+                if (item == null)
                     return false;
 
                 if (!isInFastCache)
                     return true;
 
-                return texture.texture != null;
+                return item.texture != null;
             }
 
             /// <summary>
@@ -511,8 +511,8 @@ namespace SelvoRo.Content
                     string token = PlayerPrefs.GetString(tokenKey, null);
                     if (string.IsNullOrEmpty(token))
                     {
-                        var tokenResponse = new TempRegisterAndGetTokenRequest() { Hash = System.Guid.NewGuid().ToString() };
-                        var response = await Post("/first_signin", tokenResponse);
+                        var tokenRequest = new TempRegisterAndGetTokenRequest() { Hash = System.Guid.NewGuid().ToString() };
+                        var response = await Post("/first_signin", tokenRequest);
 
                         token = JsonConvert.DeserializeObject<TokenInfo>(response).Token;
                         PlayerPrefs.SetString(tokenKey, token);

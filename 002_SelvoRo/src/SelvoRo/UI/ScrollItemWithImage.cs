@@ -141,7 +141,7 @@ namespace SelvoRo.UI
 
             if (useScaler)
             {
-                float temp = 1f;
+                float fillScale = 1f;
                 if (imageProportion < textureProportion)
                 // Идет обрезка снизу. Высота текстуры должна стать равной высоте image
                 {
@@ -149,7 +149,7 @@ namespace SelvoRo.UI
                     // Example: a 200x100 rect and 100x100 texture give 200*100/100 - 100 = 100, so
                     // scale becomes 1 + 100/100 = 2.
                     float heightDiffrence = (selfRectTransform.sizeDelta.x * sprite.texture.height / selfRectTransform.sizeDelta.y) - sprite.texture.width;
-                    temp += heightDiffrence / sprite.texture.width;
+                    fillScale += heightDiffrence / sprite.texture.width;
                 }
                 else
                 // Идет обрезка по бокам. Ширина текстуры должна стать равной ширине image
@@ -158,9 +158,9 @@ namespace SelvoRo.UI
                     // scale becomes 2.
                     float widthDifference = (selfRectTransform.sizeDelta.y * sprite.texture.width / selfRectTransform.sizeDelta.x) - sprite.texture.height;
 
-                    temp += widthDifference / sprite.texture.height;
+                    fillScale += widthDifference / sprite.texture.height;
                 }
-                image.transform.localScale = image.transform.localScale * temp;
+                image.transform.localScale = image.transform.localScale * fillScale;
             }
 
             // The fitted scale is the base for zooming; each zoom step adds 1 to it.

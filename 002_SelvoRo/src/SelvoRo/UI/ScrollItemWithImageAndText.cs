@@ -25,14 +25,14 @@ namespace SelvoRo.UI
 
 		void Start()
 		{
-			StartCoroutine(WaitUntilMapShitInitialized());
+			StartCoroutine(InitImageAtEndOfFrame());
 		}
 
 		/// <summary>
 		/// Deferred to the end of the first frame so the mask parent's layout size is settled
 		/// before the image is fitted to it.
 		/// </summary>
-		IEnumerator WaitUntilMapShitInitialized()
+		IEnumerator InitImageAtEndOfFrame()
 		{
 			yield return new WaitForEndOfFrame();
             InitImage();

@@ -236,13 +236,13 @@ namespace SelvoRo.Utils {
 		/// <returns>Points where the two circles intersect or an empty array if there are no intersection points</returns>
 		public static Vector2[] Intersect2Circles (Vector2 center0, float radius0, Vector2 center1, float radius1) {
 			// Calculate the distance between the centers.
-			var dx = Vector2.Distance( center0, center1 );
+			var centerDistance = Vector2.Distance( center0, center1 );
 
 			// See how many solutions there are.
-			if ( dx > radius0 + radius1 ) {
+			if ( centerDistance > radius0 + radius1 ) {
 				// No solutions, the circles are too far apart.
 				return new Vector2[0];
-			} else if ( dx < Mathf.Abs( radius0 - radius1 ) ) {
+			} else if ( centerDistance < Mathf.Abs( radius0 - radius1 ) ) {
 				// No solutions, one circle contains the other.
 				return new Vector2[0];
 			}
@@ -250,15 +250,15 @@ namespace SelvoRo.Utils {
 			// Find a and h.
 			var a = ( Mathf.Pow( radius0, 2f ) -
 			          Mathf.Pow( radius1, 2f ) +
-			          Mathf.Pow( dx, 2f)) / (2 * dx);
+			          Mathf.Pow( centerDistance, 2f)) / (2 * centerDistance);
 
 			// Point on the line between centers at distance a from center0; the two intersections
 			// lie perpendicular to this line through it.
-			var cx2 = center0.x + ( center1.x - center0.x ) * a / dx;
-			var cy2 = center0.y + ( center1.y - center0.y ) * a / dx;
+			var cx2 = center0.x + ( center1.x - center0.x ) * a / centerDistance;
+			var cy2 = center0.y + ( center1.y - center0.y ) * a / centerDistance;
 
 			// Find h, distance from (cx2, cy2) to either solution.
-			var h = Mathf.Sqrt( Mathf.Pow( radius0, 2f ) - Mathf.Pow( a, 2f ) ) / dx;
+			var h = Mathf.Sqrt( Mathf.Pow( radius0, 2f ) - Mathf.Pow( a, 2f ) ) / centerDistance;
 
 			// Find the solutions.
 			var intersection0 = new Vector2( cx2 + h * ( center1.y - center0.y ), cy2 - h * ( center1.x - center0.x ) );
@@ -266,8 +266,8 @@ namespace SelvoRo.Utils {
 			// Mirror of intersection0 across the center line; when the circles touch, h is 0 and
 			// both points coincide.
 			var intersection1 = new Vector2( cx2 - h * ( center1.y - center0.y ), cy2 + h * ( center1.x - center0.x ) );
-			// Coincident centers (dx = 0) pass both guards when radii are equal, and the divisions
-			// by dx then produce NaN.
+			// Coincident centers (centerDistance = 0) pass both guards when radii are equal, and the
+			// divisions by centerDistance then produce NaN.
 			return new[]{ intersection0, intersection1 };
 		}
 

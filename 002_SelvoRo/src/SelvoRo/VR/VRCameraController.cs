@@ -126,11 +126,11 @@ namespace SelvoRo.VR
 
                     if (!GetCurrentControlDrag() && Input.touchCount == 1)
                     {
-                        var mouseDeltaPosition = Input.touches.FirstOrDefault().deltaPosition;
+                        var touchDeltaPosition = Input.touches.FirstOrDefault().deltaPosition;
 
                         // The drag is inverted so the panorama follows the finger: vertical
                         // movement turns into pitch and horizontal movement into yaw.
-                        currentEulerAngles = currentEulerAngles - new Vector3(-mouseDeltaPosition.y, mouseDeltaPosition.x, 0) * mouseSensitivity;
+                        currentEulerAngles = currentEulerAngles - new Vector3(-touchDeltaPosition.y, touchDeltaPosition.x, 0) * mouseSensitivity;
                         
                         // Roll is forced to 0 on every drag so the horizon stays level.
                         currentEulerAngles = new Vector3(Mathf.Clamp(currentEulerAngles.x, CAMERAUPPERANGLE, CAMERALOWERANGLE), currentEulerAngles.y, 0);

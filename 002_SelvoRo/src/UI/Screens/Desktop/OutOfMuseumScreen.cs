@@ -289,16 +289,16 @@ namespace Src.UI.Screens.Desktop
             // Map z is clamped to ±90 and x to ±161, the same bounds dragging uses.
             float newZValue = Mathf.Clamp(vrUnit.PositionOnMapZ.GetValueOrDefault(), -CAMERA_MAX_HORIZONTAL_BORDER, CAMERA_MAX_HORIZONTAL_BORDER);
             float newXValue = Mathf.Clamp(vrUnit.PositionOnMapX.GetValueOrDefault(), -CAMERA_MAX_VERTICAL_BORDER, CAMERA_MAX_VERTICAL_BORDER);
-            var tmp = new Vector3(newXValue, mapCamera.uiCameraTransform.position.y, newZValue);
+            var targetPosition = new Vector3(newXValue, mapCamera.uiCameraTransform.position.y, newZValue);
             // A zero duration moves instantly; either way the minimap shrinks afterwards, after
             // the tween ends or is killed.
             if (duration != 0)
             {
-                mapCamera.uiCameraTransform.DOMove(tmp, duration).SetUpdate(UpdateType.Fixed).OnKill(HideMinimap);
+                mapCamera.uiCameraTransform.DOMove(targetPosition, duration).SetUpdate(UpdateType.Fixed).OnKill(HideMinimap);
             }
             else
             {
-                mapCamera.uiCameraTransform.position = tmp;
+                mapCamera.uiCameraTransform.position = targetPosition;
                 HideMinimap();
             }
         }
